@@ -1,0 +1,204 @@
+// Stand-in for UnityEngine's Matrix4x4 (engine not available here).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	// Column vectors, as in Unity: M * point, element [row, column].
+	public struct Matrix4x4
+	{
+		public float m00, m10, m20, m30;
+		public float m01, m11, m21, m31;
+		public float m02, m12, m22, m32;
+		public float m03, m13, m23, m33;
+
+		public static Matrix4x4 identity
+		{
+			get
+			{
+				Matrix4x4 m = new Matrix4x4();
+				m.m00 = 1f;
+				m.m11 = 1f;
+				m.m22 = 1f;
+				m.m33 = 1f;
+				return m;
+			}
+		}
+
+		public float this[int row, int column]
+		{
+			get { return this[row + column * 4]; }
+			set { this[row + column * 4] = value; }
+		}
+
+		// Column-major index, as in Unity.
+		public float this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return m00;
+					case 1: return m10;
+					case 2: return m20;
+					case 3: return m30;
+					case 4: return m01;
+					case 5: return m11;
+					case 6: return m21;
+					case 7: return m31;
+					case 8: return m02;
+					case 9: return m12;
+					case 10: return m22;
+					case 11: return m32;
+					case 12: return m03;
+					case 13: return m13;
+					case 14: return m23;
+					case 15: return m33;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: m00 = value; break;
+					case 1: m10 = value; break;
+					case 2: m20 = value; break;
+					case 3: m30 = value; break;
+					case 4: m01 = value; break;
+					case 5: m11 = value; break;
+					case 6: m21 = value; break;
+					case 7: m31 = value; break;
+					case 8: m02 = value; break;
+					case 9: m12 = value; break;
+					case 10: m22 = value; break;
+					case 11: m32 = value; break;
+					case 12: m03 = value; break;
+					case 13: m13 = value; break;
+					case 14: m23 = value; break;
+					case 15: m33 = value; break;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+		}
+
+		public void SetRow(int index, Vector4 row)
+		{
+			this[index, 0] = row.x;
+			this[index, 1] = row.y;
+			this[index, 2] = row.z;
+			this[index, 3] = row.w;
+		}
+
+		public static Matrix4x4 Scale(Vector3 vector)
+		{
+			Matrix4x4 m = new Matrix4x4();
+			m.m00 = vector.x;
+			m.m11 = vector.y;
+			m.m22 = vector.z;
+			m.m33 = 1f;
+			return m;
+		}
+
+		// Translation, rotation and scale: scales first, then rotates, then moves.
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			Vector3 r = q * new Vector3(s.x, 0f, 0f);
+			Vector3 u = q * new Vector3(0f, s.y, 0f);
+			Vector3 f = q * new Vector3(0f, 0f, s.z);
+			Matrix4x4 m = new Matrix4x4();
+			m.m00 = r.x; m.m10 = r.y; m.m20 = r.z;
+			m.m01 = u.x; m.m11 = u.y; m.m21 = u.z;
+			m.m02 = f.x; m.m12 = f.y; m.m22 = f.z;
+			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
+			m.m33 = 1f;
+			return m;
+		}
+
+		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
+		{
+			Matrix4x4 res = new Matrix4x4();
+			for (int row = 0; row < 4; row++)
+			{
+				for (int column = 0; column < 4; column++)
+				{
+					float sum = 0f;
+					for (int k = 0; k < 4; k++)
+						sum += lhs[row, k] * rhs[k, column];
+					res[row, column] = sum;
+				}
+			}
+			return res;
+		}
+
+		// Full projective transform of a point (divides by w).
+		public Vector3 MultiplyPoint(Vector3 point)
+		{
+			Vector3 res = MultiplyPoint3x4(point);
+			float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
+			w = 1f / w;
+			return new Vector3(res.x * w, res.y * w, res.z * w);
+		}
+
+		// Affine transform of a point (ignores the projective row).
+		public Vector3 MultiplyPoint3x4(Vector3 point)
+		{
+			return new Vector3(
+				m00 * point.x + m01 * point.y + m02 * point.z + m03,
+				m10 * point.x + m11 * point.y + m12 * point.z + m13,
+				m20 * point.x + m21 * point.y + m22 * point.z + m23);
+		}
+
+		// Direction only: no translation.
+		public Vector3 MultiplyVector(Vector3 vector)
+		{
+			return new Vector3(
+				m00 * vector.x + m01 * vector.y + m02 * vector.z,
+				m10 * vector.x + m11 * vector.y + m12 * vector.z,
+				m20 * vector.x + m21 * vector.y + m22 * vector.z);
+		}
+
+		// General inverse by cofactors; a singular matrix gives the zero matrix, as in Unity.
+		public Matrix4x4 inverse
+		{
+			get
+			{
+				float[] a = new float[16];
+				for (int i = 0; i < 16; i++)
+					a[i] = this[i];
+				float[] inv = new float[16];
+				inv[0] = a[5] * a[10] * a[15] - a[5] * a[11] * a[14] - a[9] * a[6] * a[15] + a[9] * a[7] * a[14] + a[13] * a[6] * a[11] - a[13] * a[7] * a[10];
+				inv[4] = -a[4] * a[10] * a[15] + a[4] * a[11] * a[14] + a[8] * a[6] * a[15] - a[8] * a[7] * a[14] - a[12] * a[6] * a[11] + a[12] * a[7] * a[10];
+				inv[8] = a[4] * a[9] * a[15] - a[4] * a[11] * a[13] - a[8] * a[5] * a[15] + a[8] * a[7] * a[13] + a[12] * a[5] * a[11] - a[12] * a[7] * a[9];
+				inv[12] = -a[4] * a[9] * a[14] + a[4] * a[10] * a[13] + a[8] * a[5] * a[14] - a[8] * a[6] * a[13] - a[12] * a[5] * a[10] + a[12] * a[6] * a[9];
+				inv[1] = -a[1] * a[10] * a[15] + a[1] * a[11] * a[14] + a[9] * a[2] * a[15] - a[9] * a[3] * a[14] - a[13] * a[2] * a[11] + a[13] * a[3] * a[10];
+				inv[5] = a[0] * a[10] * a[15] - a[0] * a[11] * a[14] - a[8] * a[2] * a[15] + a[8] * a[3] * a[14] + a[12] * a[2] * a[11] - a[12] * a[3] * a[10];
+				inv[9] = -a[0] * a[9] * a[15] + a[0] * a[11] * a[13] + a[8] * a[1] * a[15] - a[8] * a[3] * a[13] - a[12] * a[1] * a[11] + a[12] * a[3] * a[9];
+				inv[13] = a[0] * a[9] * a[14] - a[0] * a[10] * a[13] - a[8] * a[1] * a[14] + a[8] * a[2] * a[13] + a[12] * a[1] * a[10] - a[12] * a[2] * a[9];
+				inv[2] = a[1] * a[6] * a[15] - a[1] * a[7] * a[14] - a[5] * a[2] * a[15] + a[5] * a[3] * a[14] + a[13] * a[2] * a[7] - a[13] * a[3] * a[6];
+				inv[6] = -a[0] * a[6] * a[15] + a[0] * a[7] * a[14] + a[4] * a[2] * a[15] - a[4] * a[3] * a[14] - a[12] * a[2] * a[7] + a[12] * a[3] * a[6];
+				inv[10] = a[0] * a[5] * a[15] - a[0] * a[7] * a[13] - a[4] * a[1] * a[15] + a[4] * a[3] * a[13] + a[12] * a[1] * a[7] - a[12] * a[3] * a[5];
+				inv[14] = -a[0] * a[5] * a[14] + a[0] * a[6] * a[13] + a[4] * a[1] * a[14] - a[4] * a[2] * a[13] - a[12] * a[1] * a[6] + a[12] * a[2] * a[5];
+				inv[3] = -a[1] * a[6] * a[11] + a[1] * a[7] * a[10] + a[5] * a[2] * a[11] - a[5] * a[3] * a[10] - a[9] * a[2] * a[7] + a[9] * a[3] * a[6];
+				inv[7] = a[0] * a[6] * a[11] - a[0] * a[7] * a[10] - a[4] * a[2] * a[11] + a[4] * a[3] * a[10] + a[8] * a[2] * a[7] - a[8] * a[3] * a[6];
+				inv[11] = -a[0] * a[5] * a[11] + a[0] * a[7] * a[9] + a[4] * a[1] * a[11] - a[4] * a[3] * a[9] - a[8] * a[1] * a[7] + a[8] * a[3] * a[5];
+				inv[15] = a[0] * a[5] * a[10] - a[0] * a[6] * a[9] - a[4] * a[1] * a[10] + a[4] * a[2] * a[9] + a[8] * a[1] * a[6] - a[8] * a[2] * a[5];
+				float det = a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12];
+				Matrix4x4 res = new Matrix4x4();
+				if (det == 0f)
+					return res;
+				float invDet = 1f / det;
+				for (int i = 0; i < 16; i++)
+					res[i] = inv[i] * invDet;
+				return res;
+			}
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture,
+				"{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n{4:F5}\t{5:F5}\t{6:F5}\t{7:F5}\n{8:F5}\t{9:F5}\t{10:F5}\t{11:F5}\n{12:F5}\t{13:F5}\t{14:F5}\t{15:F5}\n",
+				m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33);
+		}
+	}
+}
