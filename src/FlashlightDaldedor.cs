@@ -15,7 +15,21 @@ public enum DaldedorSize
 	Large = 470, 
 	XLarge = 580,
 	XXLarge = 700,
-	Huge = 1370
+	Huge = 1370,
+	TinyMedium = 200,
+	Short = 270,
+	Tall = 400,
+	Giant = 580,
+	Titantic = 700,
+	Gigantic = 1370,
+	Gen1Tier1 = 210,
+	Gen1Tier1_5 = 250,
+	Gen2Tier1 = 300,
+	Gen3Tier1 = 360,
+	Gen4Tier1 = 430,
+	Gen5Tier1 = 520,
+	Gen6Tier1 = 640,
+	Gen7Tier1 = 800
 }
 
 //used in spawn/despawn logic to determine which daldedor can be seen on this platform
@@ -24,7 +38,7 @@ public enum DaldedorPlatform {Any, Android, iOS}
 /// <summary>
 /// Both is 0, so a direction that is never set is Both.
 /// </summary>
-public enum DaldedorDirection {Both, Left, Right}
+public enum DaldedorDirection {Both, Left, Right, None}
 
 public enum DaldedorID
 {
