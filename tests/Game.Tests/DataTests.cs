@@ -6,24 +6,8 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-public class DataTests : EngineTest, IDisposable
+public class DataTests : EngineTest
 {
-	public DataTests()
-	{
-		DropUnlocksCache();
-	}
-
-	public void Dispose()
-	{
-		Application.platform = RuntimePlatform.LinuxPlayer;
-		DropUnlocksCache();
-	}
-
-	static void DropUnlocksCache()
-	{
-		typeof(DaldedorUnlocks).GetField("setupComplete", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		typeof(DaldedorUnlocks).GetField("unlockedDaldedor", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-	}
 
 	// A new run of the player: the unlocks' cache is dropped and the saved prefs are read back.
 	static void Restart()

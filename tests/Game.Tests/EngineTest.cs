@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -6,14 +8,27 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from a fresh player: no objects, the build's scenes, clean prefs.
+/// Each test starts from a fresh player: no objects, the build's scenes, clean prefs and unlocks.
 /// </summary>
 public abstract class EngineTest
 {
+	static EngineTest()
+	{
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid());
+	}
+
 	protected EngineTest()
 	{
 		SceneManager.SetBuildScenes(Enum.GetNames(typeof(LoadableScene)));
 		EngineHost.Reset();
+		Application.platform = RuntimePlatform.LinuxPlayer;
+		DropUnlocksCache();
+	}
+
+	protected static void DropUnlocksCache()
+	{
+		typeof(DaldedorUnlocks).GetField("setupComplete", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		typeof(DaldedorUnlocks).GetField("unlockedDaldedor", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	protected static void Frames(float seconds)
