@@ -10,6 +10,7 @@ public static class GameStart
 	{
 		GameObject managers = new GameObject("Managers");
 		Object.DontDestroyOnLoad(managers);
+		managers.AddComponent<BraviRix>();
 		managers.AddComponent<LoaderManager>().LoadScene(LoadableScene.Title);
 	}
 }
