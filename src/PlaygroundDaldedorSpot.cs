@@ -72,10 +72,10 @@ public class PlaygroundDaldedorSpot : MonoBehaviour {
 		daldedorRig = DaldedorLoader.Instance.LoadDaldedorRigIntoParent(daldedorData, transform, LoaderManager.Instance.currentScene);
 
 		// Facing is only changed when neither direction is forced left and the data allows
-		// flipping; a spot whose start direction is Right faces right always only if it also
-		// allows Right, otherwise half the time at random.
+		// flipping; a spot that starts or allows only Right faces right, any other spot half the
+		// time at random.
 		if(startDirection != DaldedorDirection.Left && allowDirection != DaldedorDirection.Left && daldedorData.allowFlip) {
-			if(startDirection != DaldedorDirection.Right || allowDirection == DaldedorDirection.Right || UnityEngine.Random.value > 0.5f) {
+			if(startDirection == DaldedorDirection.Right || allowDirection == DaldedorDirection.Right || UnityEngine.Random.value > 0.5f) {
 				daldedorRig.SetDirection(DaldedorDirection.Right);
 			}
 		}

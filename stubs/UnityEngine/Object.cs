@@ -176,7 +176,9 @@ namespace UnityEngine
 				t.rotation = rotation.Value;
 			}
 			clone.MoveToScene(parent != null ? parent.root.gameObject.sceneData : SceneManagement.SceneManager.activeScene);
-			clone.building = false;
+			foreach (Object copy in map.Values)
+				if (copy is GameObject built)
+					built.building = false;
 			GameObject.RefreshTree(clone);
 			return map[original];
 		}

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class StoryTests : EngineTest, IDisposable
+{
+	static readonly string bundlePath = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
+	StoryGameController story;
+	GameObject openBook;
+
+	// A page scene holds its root, named for its page.
+	static void PageRoot(Scene scene, LoadSceneMode mode)
+	{
+		if (!scene.name.StartsWith("StoryBook"))
+			return;
+		Scene active = SceneManager.GetActiveScene();
+		SceneManager.SetActiveScene(scene);
+		new GameObject("PGRoot" + scene.name.Substring(scene.name.IndexOf('_') + 1));
+		SceneManager.SetActiveScene(active);
+	}
+
+	public void Dispose()
+	{
+		SceneManager.sceneLoaded -= PageRoot;
+		if (File.Exists(bundlePath))
+			File.Delete(bundlePath);
+	}
+
+	static GameObject At(GameObject root, string path)
+	{
+		foreach (string name in path.Split('/'))
+			root = root.transform.GetNewChild(name);
+		return root;
+	}
+
+	// The game started (with a bundle holding a 6 s narration of book 2's first page when asked) and the reader as its scene holds it.
+	void Reader(bool narration = false)
+	{
+		List<string> scenes = new List<string>(Enum.GetNames(typeof(LoadableScene)));
+		for (int b = 1; b <= 3; b++)
+			for (int p = 1; p <= 10; p++)
+				scenes.Add("StoryBook" + b + "_" + p);
+		SceneManager.SetBuildScenes(scenes.ToArray());
+		SceneManager.sceneLoaded += PageRoot;
+		if (narration)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(bundlePath));
+			using (ZipArchive zip = ZipFile.Open(bundlePath, ZipArchiveMode.Create))
+			using (BinaryWriter w = new BinaryWriter(zip.CreateEntry("vo/game_stories/book2/stories_b2_01.wav").Open()))
+			{
+				w.Write("RIFF".ToCharArray()); w.Write(36 + 48000); w.Write("WAVEfmt ".ToCharArray());
+				w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+				w.Write("data".ToCharArray()); w.Write(48000); w.Write(new byte[48000]);
+			}
+		}
+		typeof(GameStart).GetMethod("Start", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+		BraviRix.instance.StartCoroutine(BraviRix.instance.DownloadAssetBundle());
+		Frames(0.2f);
+
+		story = new GameObject("Reader").AddComponent<StoryGameController>();
+		story.syllableCounter = story.gameObject.AddComponent<SyllableCounter>();
+		openBook = story.openBook = new GameObject("OpenBook");
+		foreach (string side in new[] { "StoryTextBG", "StoryTextBGLEFT" })
+		{
+			At(openBook, side + "/Canvas").AddComponent<CanvasScaler>();
+			GameObject box = At(openBook, side + "/Canvas/TextBox");
+			box.AddComponent<RectTransform>().sizeDelta = new Vector2(800, 200);
+			box.AddComponent<Text>();
+		}
+		foreach (string button in new[] { "BtnNext", "BtnPrevious", "StoryTextBGLEFT/BtnNextLEFT", "StoryTextBGLEFT/BtnPreviousLEFT" })
+			At(openBook, button).AddComponent<tk2dUIItem>();
+		At(new GameObject("Book"), "Cover/book_cover/CoverPage").transform.parent.gameObject.AddComponent<MeshRenderer>();
+		story.bookBack = new GameObject("BookBack");
+		tk2dSpriteCollectionData sprites = new GameObject("Sprites").AddComponent<tk2dSpriteCollectionData>();
+		At(story.bookBack, "BookBackCover").AddComponent<tk2dSprite>().SetSprite(sprites, "");
+		At(story.bookBack, "PagesClosed");
+		story.pageLeft = new GameObject("PageLeft");
+		story.outerMask = new GameObject("OuterMask");
+		story.innerMask = new GameObject("InnerMask");
+		story.innerMask.AddComponent<tk2dSprite>().SetSprite(sprites, "");
+		story.theEnd = new GameObject("TheEnd").AddComponent<Text>();
+		story.PageTurnMesh = new GameObject("PageTurn", typeof(Animator));
+		story.pageCam = new GameObject("PageCam", typeof(Camera)).AddComponent<tk2dCamera>();
+		story.pageFront = new Material((Shader)null);
+		GameObject word = new GameObject("TextUI", typeof(RectTransform));
+		At(word, "Text").AddComponent<RectTransform>().sizeDelta = new Vector2(100, 50);
+		word.transform.GetChild(0).gameObject.AddComponent<Text>();
+		EngineHost.RegisterPrefab("Game_Stories/TextUI_Prefab", word);
+		story.Init();
+	}
+
+	void Open(int book)
+	{
+		story.LoadBookNumber(book);
+		story.StartOpenBook();
+		for (int i = 0; i < 100 && (i == 0 || story.isLoading); i++) Frames(0.1f);
+	}
+
+	void Turn(string button)
+	{
+		tk2dUIItem item = openBook.transform.Find(button).GetComponent<tk2dUIItem>();
+		item.HostPress(Vector2.zero);
+		item.HostRelease(Vector2.zero);
+		for (int i = 0; i < 100 && (i == 0 || story.isLoading); i++) Frames(0.1f);
+	}
+
+	Text[] Words()
+	{
+		return openBook.transform.Find("StoryTextBG/Canvas/TextBox").GetComponentsInChildren<Text>().Skip(1).ToArray();
+	}
+
+	[Fact]
+	public void ChoosingABookLoadsItsTextAndCover()
+	{
+		Reader();
+		story.LoadBookNumber(3);
+		Assert.StartsWith("Ember lived", StoryLoaderData.pages[0]);
+		Assert.Equal("RedBack", story.bookBack.transform.Find("BookBackCover").GetComponent<tk2dSprite>().CurrentSprite.name);
+		Assert.Equal("MaskRed", story.innerMask.GetComponent<tk2dSprite>().CurrentSprite.name);
+	}
+
+	[Fact]
+	public void OpeningNarratesPageOneHighlightingWordsBySyllable()
+	{
+		Reader(narration: true);
+		Open(2);
+		Assert.Equal("stories_b2_01", BraviRix.instance.CurrentVOID);
+		Text[] words = Words();
+		Assert.Equal("Deep in the green forest lived Moss. Moss liked tall trees.", string.Join(" ", words.Select(w => w.text)));
+		// Three quarters of the 6 s narration spread over the page's syllables.
+		Assert.Equal(4.5f, story.syllableCounter.highlightSpeed * words.Sum(w => story.syllableCounter.CountSyllables(w.text)), 3);
+		Color plain = words[1].color;
+		Frames(0.3f);
+		Assert.NotEqual(plain, words[0].color);
+		Assert.Equal(plain, words[1].color);
+		Frames(4.5f);
+		Assert.All(words, w => Assert.NotEqual(plain, w.color));
+	}
+
+	[Fact]
+	public void NextAndPreviousTurnPages()
+	{
+		Reader();
+		Open(1);
+		Turn("BtnNext");
+		Assert.Equal(2, story.currentPageNum);
+		Assert.Equal("Pip", Words()[0].text);
+		Assert.Equal("stories_b1_02", BraviRix.instance.CurrentVOID);
+		Turn("BtnPrevious");
+		Assert.Equal(1, story.currentPageNum);
+		Assert.Equal("Little", Words()[0].text);
+		Assert.True(SceneManager.GetSceneByName("StoryBook1_1").IsValid());
+		Assert.False(SceneManager.GetSceneByName("StoryBook1_2").IsValid());
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void BackLeavesCompletingTheRoundOnceTheEndWasShown(bool readToEnd)
+	{
+		Reader();
+		Open(1);
+		bool completed = false;
+		EventController.Instance.OnRoundComplete += () => completed = true;
+		for (int i = 0; readToEnd && i < 9; i++)
+			Turn("BtnNext");
+		Assert.Equal(readToEnd, story.theEnd.gameObject.activeSelf);
+		Assert.Equal("The End", story.theEnd.text);
+		EventController.Instance.NavBackButton();
+		Frames(0.1f);
+		Assert.Equal(readToEnd, completed);
+		Assert.Equal(!readToEnd, SceneManager.GetActiveScene().name == "Game_Stories_Select");
+	}
+
+	[Theory]
+	[InlineData("\nThe", 1)]
+	[InlineData("hello!", 2)]
+	[InlineData("\nWhat", 1)]
+	[InlineData("wonderful", 3)]
+	[InlineData("little,", 2)]
+	[InlineData("crab's", 1)]
+	public void SyllablesCountVowelGroupsIgnoringBreaksAndPunctuation(string word, int syllables)
+	{
+		Assert.Equal(syllables, new GameObject().AddComponent<SyllableCounter>().CountSyllables(word));
+	}
+
+	[Theory]
+	[InlineData(1)]
+	[InlineData(2)]
+	[InlineData(3)]
+	public void EveryBookFileGivesTenPagesAndTheEnd(int book)
+	{
+		StoryLoaderData.LoadJsonStoryData(book);
+		Assert.Equal(10, StoryLoaderData.pages.Count);
+		Assert.Equal("The End", StoryLoaderData.end);
+	}
+}
+
+public class StoryPageToyTests : EngineTest
+{
+	// A camera showing one world unit per pixel, centred on the origin.
+	static Camera Cam()
+	{
+		Camera cam = new GameObject("Cam").AddComponent<Camera>();
+		cam.tag = "MainCamera";
+		cam.orthographicSize = Screen.height / 2;
+		cam.transform.position = new Vector3(0, 0, -10);
+		return cam;
+	}
+
+	static void Drag(tk2dUIItem item, params Vector2[] to)
+	{
+		item.HostPress(Camera.main.WorldToScreenPoint(item.transform.position));
+		foreach (Vector2 p in to)
+		{
+			Input.mousePosition = Camera.main.WorldToScreenPoint(p);
+			Frames(1f);
+		}
+		item.HostRelease(Input.mousePosition);
+	}
+
+	static InputSplineController PathDrag<T>(bool onlyForward = false) where T : InputSplineController
+	{
+		Cam();
+		EditorPathCreator path = new GameObject("Path").AddComponent<EditorPathCreator>();
+		path.points = new[] { new Vector3(0, 0), new Vector3(100, 0), new Vector3(200, 0), new Vector3(300, 0) };
+		GameObject toy = new GameObject("Toy", typeof(tk2dUIItem));
+		T spline = toy.AddComponent<T>();
+		spline.pathCreator = path;
+		spline.isOnlyForwardMoving = onlyForward;
+		return spline;
+	}
+
+	[Fact]
+	public void DraggingAlongAPathFollowsItsNearestPoint()
+	{
+		InputSplineController spline = PathDrag<InputSplineController>();
+		Drag(spline.GetComponent<tk2dUIItem>(), new Vector2(190, 60));
+		Assert.Equal(2, spline.currentIndex);
+		Assert.InRange(spline.transform.position.x, 195, 200);
+		Assert.False(spline.isGrabbed);
+	}
+
+	[Theory]
+	[InlineData(false, 0)]
+	[InlineData(true, 3)]
+	public void APathDragGoesBackOnlyWhenNotForwardOnly(bool onlyForward, int endIndex)
+	{
+		InputSplineController spline = PathDrag<InputSplineController>(onlyForward);
+		Drag(spline.GetComponent<tk2dUIItem>(), new Vector2(300, 0), new Vector2(0, 0));
+		Assert.Equal(endIndex, spline.currentIndex);
+	}
+
+	[Fact]
+	public void APhysicsDragMovesTheBodyTowardThePointerUntilReleased()
+	{
+		Cam();
+		GameObject stone = new GameObject("Stone", typeof(Rigidbody2D), typeof(tk2dUIItem));
+		GrabMoveRB grab = stone.AddComponent<GrabMoveRB>();
+		grab.isForceMoved = false;
+		grab.moveSpeed = 100;
+		grab.particles = new ParticleSystem[0];
+		Drag(stone.GetComponent<tk2dUIItem>(), new Vector2(500, 0));
+		// A second of moveSpeed toward the pointer, then it stays.
+		float x = stone.transform.position.x;
+		Assert.InRange(x, 90, 100);
+		Frames(1f);
+		Assert.False(grab.isGrabbed);
+		Assert.Equal(x, stone.transform.position.x);
+	}
+}
