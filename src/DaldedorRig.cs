@@ -121,7 +121,7 @@ public class DaldedorRig : MonoBehaviour
 
         if(hasAnimatedShadow)
         {
-            animator.SetLayerPlaceholder("Shadow");
+            animator.SetLayerPlaceholder("Shadow", true);
             animator.SetLayerVisibility("Shadow", false);
             shadowSprite = animator.GetLayerSprite("Shadow");
             // Both base scales are captured once here. ShadowUpdate scales relative to them, so a
@@ -176,7 +176,7 @@ public class DaldedorRig : MonoBehaviour
         // The placeholder layer is hidden but its sprite still moves with the animation, and the
         // fire follows its world position.
         fireSprite = animator.GetLayerSprite("FirePlaceholder");
-        animator.SetLayerPlaceholder("FirePlaceholder");
+        animator.SetLayerPlaceholder("FirePlaceholder", true);
         animator.SetLayerVisibility("FirePlaceholder", false);
 
         UpdateFire();
@@ -193,7 +193,7 @@ public class DaldedorRig : MonoBehaviour
         {
             string layerName = "EffectSpot" + (i+1);
             animator.SetLayerVisibility(layerName, false);
-            animator.SetLayerPlaceholder(layerName);
+            animator.SetLayerPlaceholder(layerName, true);
         }
 
         animator.SetLayerVisibility("BandaidGreen", false);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using SimpleJSON;
 
+[DefaultExecutionOrder(-100)] // awake before the rigs that use it (the project's script execution order)
 public class FateAnimator: MonoBehaviour
 {
     public TextAsset jsonText;
@@ -620,7 +621,7 @@ public class FateAnimator: MonoBehaviour
 
     public void Play(string sequenceName)
     {
-        Play(sequenceName, 0);
+        Play(sequenceName, 0f);
     }
     public void PlayBackward(string sequenceName)
     {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class FateSprite : tk2dSprite  {
   [SerializeField][HideInInspector]
-  public FateLayerData layerData = null;
+  public FateLayerData layerData;
   [SerializeField][HideInInspector]
   private tk2dSpriteCollectionData currentCollectionData = null;
   [SerializeField][HideInInspector]

@@ -242,16 +242,18 @@ namespace UnityEngine
 		}
 
 		// Brings every component below go to the state its activation asks for (Awake, OnEnable, OnDisable).
-		internal static void RefreshTree(GameObject go)
+		internal static void RefreshTree(GameObject go, bool top = true)
 		{
 			if (go.destroyed)
 				return;
+			if (top)
+				RefreshEarly(go);
 			foreach (Component c in go.components.ToArray())
 				c.Refresh();
 			if (!go.activeInHierarchy)
 				EngineHost.StopCoroutinesOf(go);
 			foreach (Transform child in go.transformValue.children.ToArray())
-				RefreshTree(child.gameObject);
+				RefreshTree(child.gameObject, false);
 		}
 
 		internal override void DestroyNow()

@@ -176,7 +176,9 @@ namespace UnityEngine
 				t.rotation = rotation.Value;
 			}
 			clone.MoveToScene(parent != null ? parent.root.gameObject.sceneData : SceneManagement.SceneManager.activeScene);
-			clone.building = false;
+			foreach (Object copy in map.Values)
+				if (copy is GameObject built)
+					built.building = false;
 			GameObject.RefreshTree(clone);
 			return map[original];
 		}
@@ -281,7 +283,8 @@ namespace UnityEngine
 					copy.Add(CloneValue(item, map, shallowOther));
 				return copy;
 			}
-			if (t.IsValueType || shallowOther || !t.IsDefined(typeof(SerializableAttribute), false))
+			// A game's [Serializable] struct is copied field by field too, so references it holds are remapped.
+			if ((t.IsValueType && t.Assembly == stubAssembly) || shallowOther || !t.IsDefined(typeof(SerializableAttribute), false))
 				return value;
 			object clone = Activator.CreateInstance(t, true);
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
