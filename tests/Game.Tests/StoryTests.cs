@@ -205,9 +205,10 @@ public class StoryTests : EngineTest, IDisposable
 
 public class StoryPageToyTests : EngineTest
 {
-	// A camera showing one world unit per pixel, centred on the origin.
+	// The audio manager and a camera showing one world unit per pixel, centred on the origin.
 	static Camera Cam()
 	{
+		new GameObject("Audio").AddComponent<BraviRix>();
 		Camera cam = new GameObject("Cam").AddComponent<Camera>();
 		cam.tag = "MainCamera";
 		cam.orthographicSize = Screen.height / 2;
@@ -256,6 +257,107 @@ public class StoryPageToyTests : EngineTest
 		InputSplineController spline = PathDrag<InputSplineController>(onlyForward);
 		Drag(spline.GetComponent<tk2dUIItem>(), new Vector2(300, 0), new Vector2(0, 0));
 		Assert.Equal(endIndex, spline.currentIndex);
+	}
+
+	static void Tap(GameObject toy)
+	{
+		tk2dUIItem item = toy.GetComponent<tk2dUIItem>();
+		item.HostPress(Camera.main.WorldToScreenPoint(toy.transform.position));
+		item.HostRelease(Input.mousePosition);
+		Frames(0.1f);
+	}
+
+	[Fact]
+	public void DraggingAlongAPathScrubsItsAnimation()
+	{
+		StoryFateAnimationScrub scrub = (StoryFateAnimationScrub)PathDrag<StoryFateAnimationScrub>();
+		FateAnimator flower = TestRigs.Animator("Flower", new[] { "Body" }, new[] { "Grow" });
+		scrub.fateObj = new[] { flower };
+		Drag(scrub.GetComponent<tk2dUIItem>(), new Vector2(200, 0));
+		// Index 2 of 4 points: half the sequence.
+		Assert.Equal(0.5f, flower.currentSequenceTime, 3);
+	}
+
+	[Fact]
+	public void TappingTheClamOpensThenClosesIt()
+	{
+		Cam();
+		GameObject clam = new GameObject("Clam", typeof(tk2dUIItem));
+		ClamOpen open = clam.AddComponent<ClamOpen>();
+		open.fateAnim = TestRigs.Animator("ClamFate", new[] { "Shell" }, new[] { "Open", "Close" });
+		open.animations = new[] { "Open", "Close" };
+		open.sfxFile = new[] { "clam_open", "clam_close" };
+		Tap(clam);
+		Tap(clam);
+		Assert.Equal("Open", open.fateAnim.currentSequence.name);
+		Frames(1f);
+		Tap(clam);
+		Assert.Equal("Close", open.fateAnim.currentSequence.name);
+	}
+
+	[Fact]
+	public void TheDogDigsOnEachTapAndSometimesThrowsAGem()
+	{
+		Cam();
+		GameObject dog = new GameObject("Dog", typeof(tk2dUIItem));
+		dog.SetActive(false);
+		DogDig dig = dog.AddComponent<DogDig>();
+		dig.dogFate = TestRigs.Animator("DogFate", new[] { "Body" }, new[] { "Dig" });
+		dig.sandFate = TestRigs.Animator("Sand", new[] { "Grain" }, new[] { "Kick" });
+		dig.sfxFile = new[] { "dig" };
+		dig.gemSprite = new GameObject("Gem", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+		InputSplineController flight = dig.gemSprite.gameObject.AddComponent<InputSplineController>();
+		flight.pathCreator = new GameObject("GemPath").AddComponent<EditorPathCreator>();
+		flight.pathCreator.points = new[] { Vector3.zero, new Vector3(1, 1) };
+		dog.SetActive(true);
+		int taps = 0;
+		while (!dig.gemSprite.gameObject.activeSelf && taps < 10)
+		{
+			Tap(dog);
+			taps++;
+			Assert.True(dig.dogFate.IsPlaying() && dig.sandFate.IsPlaying());
+		}
+		// Two to five taps are needed, and the gem shows on the tap after.
+		Assert.InRange(taps, 3, 6);
+		Frames(3f);
+		Assert.False(dig.gemSprite.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ATapPlaysACopyOfTheAnimationWhereTapped()
+	{
+		Cam();
+		FateAnimator sparkle = TestRigs.Animator("Sparkle", new[] { "Star" }, new[] { "Pop" });
+		sparkle.gameObject.AddComponent<tk2dUIItem>();
+		sparkle.gameObject.AddComponent<AnimeObjectAtPos>().onDownAnimName = "Pop";
+		Tap(sparkle.gameObject);
+		// Awake and OnEnable both subscribe, so a tap makes two copies.
+		FateAnimator[] copies = UnityEngine.Object.FindObjectsOfType<FateAnimator>().Where(f => f != sparkle).ToArray();
+		Assert.Equal(2, copies.Length);
+		Assert.All(copies, c => Assert.True(c.IsPlayingSequence("Pop")));
+		Assert.All(copies, c => Assert.Equal(Camera.main.ScreenToWorldPoint(Input.mousePosition), c.transform.position));
+		Frames(1.2f);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<FateAnimator>());
+	}
+
+	[Fact]
+	public void DraggingOneOfAGroupBringsTheOthersAlong()
+	{
+		Cam();
+		FreeFormFollow group = new GameObject("Group").AddComponent<FreeFormFollow>();
+		group.objs = new GrabItem[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject fish = new GameObject("Fish" + i, typeof(tk2dUIItem));
+			fish.transform.position = new Vector3(i * 100, 0);
+			group.objs[i] = fish.AddComponent<GrabItem>();
+			group.distances.Add(fish.transform.position);
+		}
+		group.objs[0].GetComponent<tk2dUIItem>().HostPress(Camera.main.WorldToScreenPoint(Vector3.zero));
+		Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0, 200));
+		Frames(3f);
+		for (int i = 0; i < 3; i++)
+			Assert.True(Vector2.Distance(group.objs[i].transform.position, new Vector2(i * 100, 200)) < 1);
 	}
 
 	[Fact]
