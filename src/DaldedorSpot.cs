@@ -108,7 +108,7 @@ public class DaldedorSpot : MonoBehaviour
         // centred on it.
         circleCollider.offset = Vector2.up * circleCollider.radius;
 
-        daldedorRig.Idle(immediate: true);
+        daldedorRig.Idle(randomizeStartTime: true);
 
         this.daldedorData = daldedorData;
         return true;

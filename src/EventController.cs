@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -26,6 +27,7 @@ public class EventController
 	public event Action OnIntroEnd;
 	public event Action<string[], string[]> OnShowIntroHost;
 	public event Action OnIntroHostDone;
+	public event Action<UIManager_Hub> OnIntroEgg;
 	public event Action OnHideIntroEgg;
 	public event Action<bool> OnHideBackButton;
 	public event Action<bool> OnRevealBackButton;
@@ -55,6 +57,7 @@ public class EventController
 	public void IntroEnd() { if (OnIntroEnd != null) OnIntroEnd(); }
 	public void ShowIntroHost(string[] lines, string[] poses) { if (OnShowIntroHost != null) OnShowIntroHost(lines, poses); }
 	public void IntroHostDone() { if (OnIntroHostDone != null) OnIntroHostDone(); }
+	public void IntroEgg(UIManager_Hub hub) { if (OnIntroEgg != null) OnIntroEgg(hub); }
 	public void HideIntroEgg() { if (OnHideIntroEgg != null) OnHideIntroEgg(); }
 	public void HideBackButton(bool animate) { if (OnHideBackButton != null) OnHideBackButton(animate); }
 	public void RevealBackButton(bool animate = true) { if (OnRevealBackButton != null) OnRevealBackButton(animate); }
@@ -67,7 +70,11 @@ public class EventController
 	public void DisableIntroButton() { if (OnDisableIntroButton != null) OnDisableIntroButton(); }
 	public void NavBackButton() { if (OnNavBackButton != null) OnNavBackButton(); }
 	public void ShowEggProgress() { if (OnShowEggProgress != null) OnShowEggProgress(); }
-	public void SkipButton() { if (OnSkipButton != null) OnSkipButton(); }
+	public void SkipButton()
+	{
+		// A screen may subscribe its handler on top of the UIManager base doing so: each handler runs once.
+		if (OnSkipButton != null) foreach (Delegate handler in OnSkipButton.GetInvocationList().Distinct()) ((Action)handler)();
+	}
 	public void DaldedorUnlocked() { if (OnDaldedorUnlocked != null) OnDaldedorUnlocked(); }
 	public void RoundProgress(float progress, Vector3 sourcePoint) { if (OnRoundProgress != null) OnRoundProgress(progress, sourcePoint); }
 	public void RoundProgressAnimationComplete(float progress) { if (OnRoundProgressAnimationComplete != null) OnRoundProgressAnimationComplete(progress); }

@@ -398,7 +398,7 @@ public class UIManager_Hub : UIManager_Room {
 		// 9th part of spiel
 		BraviRix.instance.PlayVO("intro_09", BraviRixVO.Room_Hub);
 		voYield = BraviRix.instance.WaitForBraviRixVOComplete();
-		StopHighlights();
+		StopHighlights(null);
 		
 		// The registry highlight starts halfway through intro_09, e.g. a 6s clip highlights at 3s,
 		// measured in real time.

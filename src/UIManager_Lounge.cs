@@ -18,7 +18,7 @@ public class UIManager_Lounge : UIManager_Room {
 				HighlightRoomButton(groomingButton);
 				break;
 			case 4:
-				StopHighlights();
+				StopHighlights(null);
 				break;
 		}
 	}
