@@ -258,11 +258,12 @@ namespace UnityEngine
 		{
 			if (destroyed)
 				return;
-			foreach (Transform child in transformValue.children.ToArray())
-				child.gameObject.DestroyNow();
 			bool wasActive = activeInHierarchy;
+			// As in Unity, a component's OnDisable/OnDestroy still sees the children it reaches alive.
 			foreach (Component c in components.ToArray())
 				c.Teardown(wasActive);
+			foreach (Transform child in transformValue.children.ToArray())
+				child.gameObject.DestroyNow();
 			EngineHost.StopCoroutinesOf(this);
 			destroyed = true;
 			foreach (Component c in components)
