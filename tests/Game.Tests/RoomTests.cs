@@ -160,4 +160,33 @@ public class RoomTests : ScreenTest
 		Assert.Equal(accepted, spot.LoadDaldedor(DaldedorData.DataForDaldedor(id)));
 		Assert.Equal(accepted, spot.daldedorRig != null);
 	}
+
+	[Fact]
+	public void CelebrationCreaturesAndHostCelebrateAndSkipReturnsToTheHubOnce()
+	{
+		foreach (DaldedorID id in new[] { DaldedorID.Popplio, DaldedorID.Pikachu, DaldedorID.Litten, DaldedorID.Rowlet })
+			TestRigs.RegisterDaldedor(id);
+		Enter(LoadableScene.Celebration);
+		GameObject root = new GameObject("Celebration");
+		Transform[] holders = Enumerable.Range(0, 4).Select(i => Child<tk2dUIItem>(root.transform, "Holder" + i).transform).ToArray();
+		HostRig host = TestRigs.Host("Default", "Pose1", "EndTap");
+		host.transform.SetParent(root.transform, false);
+		host.gameObject.AddComponent<tk2dUIItem>();
+		Add<UIManager_Celebration>(root, c => { c.daldedorHolders = holders; c.host = host; });
+		int reveals = 0;
+		EventController.Instance.OnRevealSkipButton += animate => reveals++;
+		Frames(0.5f);
+		Assert.Equal(new[] { "celebration_02", "celebration_03", "celebration_04" }, heard);
+		Assert.Equal(1, reveals);
+
+		Click(host.GetComponent<tk2dUIItem>());
+		Click(holders[2].GetComponent<tk2dUIItem>());
+		Assert.Equal("EndTap", host.animator.currentSequence.name);
+		Assert.Equal("EndTap", holders[2].GetComponentInChildren<DaldedorRig>().animator.currentSequence.name);
+
+		loads.Clear();
+		EventController.Instance.SkipButton();
+		Frames(0.1f);
+		Assert.Equal(new[] { LoadableScene.Room_Hub }, loads);
+	}
 }
