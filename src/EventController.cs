@@ -1,11 +1,12 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The game's event hub: each raiser raises its same-named On... event. A plain lazy singleton,
 /// so static code can reach it before any scene object exists.
 /// </summary>
-public class EventController
+public partial class EventController
 {
 	private static EventController instance;
 
@@ -67,7 +68,11 @@ public class EventController
 	public void DisableIntroButton() { if (OnDisableIntroButton != null) OnDisableIntroButton(); }
 	public void NavBackButton() { if (OnNavBackButton != null) OnNavBackButton(); }
 	public void ShowEggProgress() { if (OnShowEggProgress != null) OnShowEggProgress(); }
-	public void SkipButton() { if (OnSkipButton != null) OnSkipButton(); }
+	public void SkipButton()
+	{
+		// A screen may subscribe its handler on top of the UIManager base doing so: each handler runs once.
+		if (OnSkipButton != null) foreach (Delegate handler in OnSkipButton.GetInvocationList().Distinct()) ((Action)handler)();
+	}
 	public void DaldedorUnlocked() { if (OnDaldedorUnlocked != null) OnDaldedorUnlocked(); }
 	public void RoundProgress(float progress, Vector3 sourcePoint) { if (OnRoundProgress != null) OnRoundProgress(progress, sourcePoint); }
 	public void RoundProgressAnimationComplete(float progress) { if (OnRoundProgressAnimationComplete != null) OnRoundProgressAnimationComplete(progress); }
