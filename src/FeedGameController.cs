@@ -349,8 +349,8 @@ public class FeedGameController : MonoBehaviour
         {
             wrongAttempCount = 0;
 
-            // Random.Range with int arguments excludes the maximum, so this is always 4.
-            int randomVanityNumber = Random.Range(4, 5);
+            // Random.Range with int arguments excludes the maximum, so this picks 4 or 5.
+            int randomVanityNumber = Random.Range(4, 6);
 
             BraviRix.instance.PlayVO("feeding_0" + randomVanityNumber, BraviRixVO.Game_Feeding, 1, 0);
         }

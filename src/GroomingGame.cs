@@ -106,6 +106,7 @@ public class GroomingGame : MonoBehaviour {
 				print("stageXP: "+instance.stageXP);
 				break;
 			case GroomingToolID.bandaid:
+			case GroomingToolID.dryer:
 				instance.stageXP = (1f / instance.eggStageCount);
 				print("stageXP: "+instance.stageXP);
 				break;
