@@ -19,6 +19,14 @@ static class GameScene
 		cam.AddComponent<tk2dCamera>();
 	}
 
+	// The persistent audio manager, as the bootstrap makes it.
+	public static BraviRix Audio()
+	{
+		GameObject managers = new GameObject("Managers");
+		Object.DontDestroyOnLoad(managers);
+		return managers.AddComponent<BraviRix>();
+	}
+
 	public static Vector2 Screen(Vector3 world)
 	{
 		return new Vector2(world.x / 2 + 512, world.y / 2 + 384);
@@ -94,7 +102,7 @@ public class FeedingTests : EngineTest, IDisposable
 	void Scene()
 	{
 		GameScene.Camera();
-		new GameObject("Audio").AddComponent<BraviRix>().OnVOComplete += lines.Add;
+		GameScene.Audio().OnVOComplete += lines.Add;
 		GameScene.Rigs(typeof(FeedGameController).GetNestedType("AvailableDaldedorID", BindingFlags.NonPublic).GetEnumNames(), "Body", "Shadow", "Head");
 		EventController.Instance.OnRoundProgress += Progress;
 		EventController.Instance.OnRoundComplete += RoundWon;

@@ -42,7 +42,7 @@ public class GroomingTests : EngineTest, IDisposable
 	void Scene(GroomingToolID start)
 	{
 		GameScene.Camera();
-		new GameObject("Audio").AddComponent<BraviRix>().OnVOComplete += lines.Add;
+		GameScene.Audio().OnVOComplete += lines.Add;
 		GameScene.Rigs(Enum.GetNames(typeof(DaldedorID_Grooming)), "Body", "Shadow", "EffectSpot1", "EffectSpot2", "Bruise");
 		EventController.Instance.OnRoundProgress += EggFills;
 		EventController.Instance.OnRoundComplete += RoundWon;
@@ -137,13 +137,19 @@ public class GroomingTests : EngineTest, IDisposable
 	public void CreaturesComeNeedingCareTheRightToolsCleanThemAndAFullEggCompletesTheRound()
 	{
 		Scene(GroomingToolID.sponge);
-		tk2dUIItem wrong = tools[GroomingToolID.brush].GetComponent<tk2dUIItem>();
-		wrong.HostPress(GameScene.Screen(wrong.transform.position));
-		Frames(1.2f);
-		wrong.HostRelease(GameScene.Screen(wrong.transform.position));
-		Assert.Contains("grooming_05", lines);
 		Assert.True(thought.IsVisible());
 		Assert.Equal("Sponge", thought.content.GetComponent<tk2dSprite>().CurrentSprite.name);
+		tk2dUIItem wrong = tools[GroomingToolID.brush].GetComponent<tk2dUIItem>();
+		wrong.HostPress(GameScene.Screen(wrong.transform.position));
+		float biggest = 0;
+		for (int frame = 0; frame < 36; frame++)
+		{
+			Frames(1f / 30);
+			biggest = Mathf.Max(biggest, thought.transform.localScale.x);
+		}
+		wrong.HostRelease(GameScene.Screen(wrong.transform.position));
+		Assert.Contains("grooming_05", lines);
+		Assert.True(biggest > 1.1f);
 
 		for (int i = 1; i <= 3; i++)
 		{
