@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from a fresh player: no objects, the build's scenes, clean prefs and unlocks.
+/// Each test starts from a fresh player: no objects, the build's scenes, clean prefs, unlocks and events.
 /// </summary>
 public abstract class EngineTest
 {
@@ -23,6 +23,7 @@ public abstract class EngineTest
 		EngineHost.Reset();
 		Application.platform = RuntimePlatform.LinuxPlayer;
 		DropUnlocksCache();
+		typeof(EventController).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	protected static void DropUnlocksCache()
