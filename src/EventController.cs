@@ -6,7 +6,7 @@ using UnityEngine;
 /// The game's event hub: each raiser raises its same-named On... event. A plain lazy singleton,
 /// so static code can reach it before any scene object exists.
 /// </summary>
-public partial class EventController
+public class EventController
 {
 	private static EventController instance;
 
@@ -27,6 +27,7 @@ public partial class EventController
 	public event Action OnIntroEnd;
 	public event Action<string[], string[]> OnShowIntroHost;
 	public event Action OnIntroHostDone;
+	public event Action<UIManager_Hub> OnIntroEgg;
 	public event Action OnHideIntroEgg;
 	public event Action<bool> OnHideBackButton;
 	public event Action<bool> OnRevealBackButton;
@@ -56,6 +57,7 @@ public partial class EventController
 	public void IntroEnd() { if (OnIntroEnd != null) OnIntroEnd(); }
 	public void ShowIntroHost(string[] lines, string[] poses) { if (OnShowIntroHost != null) OnShowIntroHost(lines, poses); }
 	public void IntroHostDone() { if (OnIntroHostDone != null) OnIntroHostDone(); }
+	public void IntroEgg(UIManager_Hub hub) { if (OnIntroEgg != null) OnIntroEgg(hub); }
 	public void HideIntroEgg() { if (OnHideIntroEgg != null) OnHideIntroEgg(); }
 	public void HideBackButton(bool animate) { if (OnHideBackButton != null) OnHideBackButton(animate); }
 	public void RevealBackButton(bool animate = true) { if (OnRevealBackButton != null) OnRevealBackButton(animate); }
