@@ -118,8 +118,8 @@ public class Flashlight : MonoBehaviour {
                             currDaldedor.foundIndex = foundCount;
                             foundDelay = 0;
 
-                            //add progress
-                            FlashlightGame.AddProgress( 100f / 6 / 100, center );
+                            // A sixth per find: six sum to exactly 1, as the round checks need.
+                            FlashlightGame.AddProgress( 1f / 6, center );
 
                             // Six finds end the round; FlashlightGame.progress reaching 1 also
                             // counts as a release.

@@ -68,9 +68,17 @@ namespace UnityEngine
 			}
 		}
 
+		// Each level inverted on its own, as Unity does: an axis scaled to 0 maps to 0 instead of making the whole inverse fail.
 		public Matrix4x4 worldToLocalMatrix
 		{
-			get { return localToWorldMatrix.inverse; }
+			get
+			{
+				Vector3 s = localScaleValue;
+				Vector3 inverseScale = new Vector3(s.x == 0f ? 0f : 1f / s.x, s.y == 0f ? 0f : 1f / s.y, s.z == 0f ? 0f : 1f / s.z);
+				Matrix4x4 local = Matrix4x4.Scale(inverseScale) * Matrix4x4.TRS(Vector3.zero, Quaternion.Inverse(localRotationValue), Vector3.one)
+					* Matrix4x4.TRS(-localPositionValue, Quaternion.identity, Vector3.one);
+				return parentValue == null ? local : local * parentValue.worldToLocalMatrix;
+			}
 		}
 
 		public Vector3 position
