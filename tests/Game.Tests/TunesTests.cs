@@ -84,6 +84,8 @@ public class TunesTests : EngineTest
 		Frames(1.5f);
 		Assert.True(complete);
 		Assert.NotSame(first, TunesGame.song);
+		// the new song's notes go into the staff's same "Notes" child
+		Assert.Single(UnityEngine.Object.FindObjectOfType<TunesStaff>().transform.Cast<Transform>(), t => t.name == "Notes");
 		Assert.Equal(0f, TunesGame.progress);
 		Assert.Equal(0, TunesGame.currNoteIndex);
 	}
