@@ -12,7 +12,7 @@ using System.Xml.XPath;
 /// </summary>
 public class RegistrySpot : MonoBehaviour {
 
-    private const int xOffset = 900;
+    public const int xOffset = 900;
     private const int yOffset = 250;
     private const int zOffset = 5;
     private const float scaleOffset = 0.6f;

@@ -20,6 +20,7 @@ public class UIManager_Registry : UIManager {
     tk2dUIItem draggingButton;
 
     int dragThreshold = 20;
+    const int xOffset = RegistrySpot.xOffset;
     Vector3 dragStartPos;
     Vector3 dragPrevPos;
     float dragStartIndex;
@@ -433,9 +434,8 @@ public class UIManager_Registry : UIManager {
             var spot = button.GetComponent<RegistrySpot>();
 
             var index = currentIndex;
-            // This wraps by the full length inside the condition, so an index equal to
-            // spots.Length is not wrapped to 0.
-            while (index > spots.Length)
+            // An index equal to spots.Length (a full lap) wraps to 0.
+            while (index >= spots.Length)
                 index -= spots.Length;
             while (index < 0)
                 index += spots.Length;
