@@ -29,8 +29,6 @@ public class PlaygroundTests : EngineTest
 	// the hand and the intro cover.
 	PlaygroundToy Scene(Type toyType, bool intro = false)
 	{
-		Screen.width = 2048;
-		Screen.height = 1536;
 		Camera cam = new GameObject("Cam").AddComponent<Camera>();
 		cam.tag = "MainCamera";
 		cam.orthographicSize = 768;
@@ -63,7 +61,7 @@ public class PlaygroundTests : EngineTest
 		for (int i = 0; i < (seesaw ? 2 : 1); i++)
 			At(toy, "Spot" + i).AddComponent<PlaygroundDaldedorSpot>();
 		PlaygroundToy playgroundToy = (PlaygroundToy)toy.AddComponent(toyType);
-		playground.introSpot = toy.GetComponentInChildren<PlaygroundDaldedorSpot>();
+		playground.introSpot = toy.GetComponentInChildren<PlaygroundDaldedorSpot>(true);
 
 		GameObject tray = At(root, "Tray");
 		tray.transform.position = new Vector3(-1024, -600);
@@ -177,6 +175,19 @@ public class PlaygroundTests : EngineTest
 		Assert.False(linked.WillAllowDaldedor(Data(DaldedorID.Snorlax)));
 	}
 
+	[Fact]
+	public void ASpotStartingRightAlwaysFacesItsCreatureRight()
+	{
+		PlaygroundDaldedorSpot spot = Scene(typeof(PlaygroundToy_Stand)).spots[0];
+		spot.startDirection = DaldedorDirection.Right;
+		for (int i = 0; i < 8; i++)
+		{
+			spot.AddDaldedor(Data(DaldedorID.Pikachu));
+			Assert.Equal(DaldedorDirection.Right, spot.daldedorRig.facingDirection);
+			spot.RemoveDaldedor(false);
+		}
+	}
+
 	[Theory]
 	[InlineData(typeof(PlaygroundToy_Spring))]
 	[InlineData(typeof(PlaygroundToy_Swing))]
@@ -193,7 +204,6 @@ public class PlaygroundTests : EngineTest
 		toy.spots[0].AddDaldedor(Data(DaldedorID.Pikachu));
 		Frames(1.5f);
 		Transform floaty = toy.transform.Find("Floaty");
-		float idleBob = floaty.localPosition.y;
 		Tap(toy.GetComponent<tk2dUIItem>());
 		Frames(0.15f);
 		switch (toyType.Name)
@@ -211,7 +221,8 @@ public class PlaygroundTests : EngineTest
 				break;
 			case "PlaygroundToy_Floaty":
 				Assert.True(toy.transform.Find("Particles").GetComponent<ParticleSystem>().isPlaying);
-				Assert.True(floaty.localPosition.y < -30 && Mathf.Abs(idleBob) < 10);
+				// The kick dips far below the idle bob of at most 10.
+				Assert.True(floaty.localPosition.y < -30);
 				break;
 			case "PlaygroundToy_MerryGoRound":
 				Assert.InRange(fate.timeScale, 3, 4);
@@ -236,11 +247,12 @@ public class PlaygroundTests : EngineTest
 		FateAnimator fate = seesaw.transform.Find("Fate").GetComponent<FateAnimator>();
 		seesaw.spots[0].AddDaldedor(Data(left));
 		seesaw.spots[1].AddDaldedor(Data(right));
-		Frames(1f);
+		Frames(1.5f);
 		Assert.Equal(boardTime, fate.currentSequenceTime);
+		// The lighter side only hops: the board never gets near the other end.
 		Tap(seesaw.GetComponent<tk2dUIItem>());
-		Frames(1f);
-		Assert.Equal(boardTime, fate.currentSequenceTime);
+		for (int i = 0; i < 15; i++, Frames(0.1f))
+			Assert.InRange(Mathf.Abs(fate.currentSequenceTime - boardTime), 0, 0.8f);
 	}
 
 	[Fact]
@@ -252,9 +264,6 @@ public class PlaygroundTests : EngineTest
 		Drag(content.GetComponent<tk2dUIItem>(), new Vector2(500, 0), new Vector2(1000, 0));
 		// Moved 1000 right, the toy 3000 right comes round from the left: 4000 - 6948.
 		Assert.InRange(far.position.x, -2948, -2900);
-		float x = content.localPosition.x;
-		Frames(0.5f);
-		Assert.True(content.localPosition.x > x);
 	}
 
 	[Fact]

@@ -208,7 +208,7 @@ public class StoryPageToyTests : EngineTest
 	// The audio manager and a camera showing one world unit per pixel, centred on the origin.
 	static Camera Cam()
 	{
-		new GameObject("Audio").AddComponent<BraviRix>();
+		UnityEngine.Object.DontDestroyOnLoad(new GameObject("Audio", typeof(BraviRix)));
 		Camera cam = new GameObject("Cam").AddComponent<Camera>();
 		cam.tag = "MainCamera";
 		cam.orthographicSize = Screen.height / 2;
