@@ -97,8 +97,9 @@ public class GroomingTests : EngineTest, IDisposable
 		game.showerDripPrefab = Effect(drip.gameObject, EffectID.showerDrip).GetComponent<GroomingEffect>();
 		game.splashPrefab = GameScene.Prefab(TestRigs.Animator("Splash", new[] { "Body" }, new[] { "Splash" }));
 		GameScene.Make("UIManager").AddComponent<UIManager_Grooming>();
-		// the random pick of the first stage draws from this list
+		// the random pick of the first stage draws from this list; creatures are drawn from a fresh list
 		typeof(GroomingGame).GetField("stageList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<GroomingToolID> { start });
+		typeof(GroomingGame).GetField("roundIdList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		GroomingGame.prevStage = GroomingToolID.none;
 		Frames(2f);
 	}
