@@ -53,4 +53,18 @@ public class LocalizationTests : EngineTest, IDisposable
 	{
 		Assert.Equal("", CuriousLocalization.GetLocalizedString(path, index));
 	}
+
+	[Fact]
+	public void ALocalizationItemFillsItsText()
+	{
+		Settle(new CultureInfo("en-US"));
+		UnityEngine.GameObject label = new UnityEngine.GameObject("Label");
+		label.SetActive(false);
+		UnityEngine.UI.Text text = label.AddComponent<UnityEngine.UI.Text>();
+		CuriousLocalizationItem item = label.AddComponent<CuriousLocalizationItem>();
+		item.IDPath = "info/parentGate/numbers";
+		item.Index = 4;
+		label.SetActive(true);
+		Assert.Equal("four", text.text);
+	}
 }
