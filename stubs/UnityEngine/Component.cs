@@ -196,27 +196,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			EngineHost.AddInvoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			EngineHost.AddInvoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			EngineHost.CancelInvokesOf(this);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			EngineHost.CancelInvokesOf(this, methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return EngineHost.IsInvoking(this, methodName);
+			EngineHost.AddInvoke(this, methodName, time);
 		}
 
 		public static void print(object message)

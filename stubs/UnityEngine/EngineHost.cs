@@ -1,8 +1,10 @@
 // Host-side entry of the engine stand-in (no Unity here): the host or a test runs frames, presses input
-// and registers prefabs through it; it sends the messages, runs coroutines, Invoke and deferred destroys.
+// and registers prefabs through it; it sends the messages in the script execution order, runs coroutines, Invoke and
+// deferred destroys.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -27,7 +29,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string method;
 			public float left;
-			public float repeat;
 		}
 
 		// Runs one frame of dt seconds: FixedUpdate and triggers, Start, Update, coroutines, tweens, LateUpdate, OnGUI, end of frame.
@@ -53,6 +54,7 @@ namespace UnityEngine
 			OnTweenStep?.Invoke();
 			ForEachLive("LateUpdate");
 			ForEachLive("OnGUI");
+			GUILayout.pressed = null;
 			RunCoroutines(true);
 			OnEndOfFrame?.Invoke();
 			Input.EndFrame();
@@ -92,6 +94,7 @@ namespace UnityEngine
 			SceneManager.ResetScenes();
 		}
 
+		// In the project's script execution order (lowest first), as Unity sends every message.
 		static List<Component> LiveBehaviours()
 		{
 			List<Component> live = new List<Component>();
@@ -99,7 +102,7 @@ namespace UnityEngine
 				foreach (Component c in go.components)
 					if (c is MonoBehaviour && c.enabledLive)
 						live.Add(c);
-			return live;
+			return live.OrderBy(GameObject.Order).ToList();
 		}
 
 		static void ForEachLive(string message)
@@ -162,19 +165,14 @@ namespace UnityEngine
 					p.Key.DestroyNow();
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
 		{
-			invokes.Add(new InvokeEntry { owner = owner, method = method, left = time, repeat = repeat });
+			invokes.Add(new InvokeEntry { owner = owner, method = method, left = time });
 		}
 
 		internal static void CancelInvokesOf(Component owner, string method = null)
 		{
 			invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Exists(i => i.owner == (object)owner && i.method == method);
 		}
 
 		static void RunInvokes()
@@ -184,10 +182,7 @@ namespace UnityEngine
 				entry.left -= Time.deltaTime;
 				if (entry.left > 0f || !invokes.Contains(entry))
 					continue;
-				if (entry.repeat >= 0f)
-					entry.left += Mathf.Max(entry.repeat, 0.0001f);
-				else
-					invokes.Remove(entry);
+				invokes.Remove(entry);
 				if (entry.owner)
 				{
 					MethodInfo m = FindMethod(entry.owner.GetType(), entry.method);

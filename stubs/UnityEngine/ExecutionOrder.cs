@@ -39,7 +39,7 @@ namespace UnityEngine
 
 		static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
 
-		static int Order(Component c)
+		internal static int Order(Component c)
 		{
 			int order;
 			if (!orders.TryGetValue(c.GetType(), out order))

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's immediate-mode GUI and Gizmos (engine not available here): values are kept, nothing is drawn,
-// and no GUI button is ever pressed.
+// Stand-in for UnityEngine's immediate-mode GUI and Gizmos (engine not available here): values are kept, nothing is drawn;
+// the host presses a control by its text (GUILayout.HostPress) and the next OnGUI pass answers it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -38,12 +38,31 @@ namespace UnityEngine
 			{
 				matrix = Matrix4x4.identity;
 				skin = new GUISkin();
+				GUILayout.pressed = null;
 			};
 		}
 	}
 
 	public static class GUILayout
 	{
+		internal static string pressed;
+
+		// Host side: the control showing this text is pressed in the next OnGUI pass (the first Button of that
+		// text, or that entry of a SelectionGrid).
+		public static void HostPress(string text)
+		{
+			pressed = text;
+		}
+
+		// The press is taken by the control it hits.
+		static bool Hit(string text)
+		{
+			if (pressed == null || pressed != text)
+				return false;
+			pressed = null;
+			return true;
+		}
+
 		public static void BeginArea(Rect screenRect)
 		{
 		}
@@ -96,12 +115,13 @@ namespace UnityEngine
 
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
-			return false;
+			return Hit(text);
 		}
 
 		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options)
 		{
-			return selected;
+			int index = System.Array.IndexOf(texts, pressed);
+			return index >= 0 && Hit(texts[index]) ? index : selected;
 		}
 
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)

@@ -162,13 +162,13 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
+		// The object the search starts on is always searched; inactive children only with includeInactive.
 		static void Collect<T>(GameObject go, List<T> found, bool includeInactive)
 		{
-			if (!includeInactive && !go.activeInHierarchy)
-				return;
 			found.AddRange(go.GetComponents<T>());
 			foreach (Transform child in go.transformValue.children.ToArray())
-				Collect(child.gameObject, found, includeInactive);
+				if (includeInactive || child.gameObject.activeInHierarchy)
+					Collect(child.gameObject, found, includeInactive);
 		}
 
 		public T GetComponentInParent<T>()

@@ -7,20 +7,10 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<int> buttonsHeld = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
-		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static readonly HashSet<int> buttonsUp = new HashSet<int>();
+		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition;
-
-		public static bool GetMouseButton(int button)
-		{
-			return buttonsHeld.Contains(button);
-		}
-
-		public static bool GetMouseButtonDown(int button)
-		{
-			return buttonsDown.Contains(button);
-		}
 
 		public static bool GetMouseButtonUp(int button)
 		{
@@ -37,28 +27,15 @@ namespace UnityEngine
 			return keysDown.Contains(key);
 		}
 
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return keysUp.Contains(key);
-		}
-
-		public static bool anyKey
-		{
-			get { return keysHeld.Count > 0 || buttonsHeld.Count > 0; }
-		}
-
-		// Host side: a press or release lasts as "down"/"up" until the end of the next frame.
+		// Host side: a press moves the pointer there; a release lasts as "up" until the end of the next frame.
 		public static void PressMouse(int button, Vector3 position)
 		{
 			mousePosition = position;
-			buttonsHeld.Add(button);
-			buttonsDown.Add(button);
 		}
 
 		public static void ReleaseMouse(int button, Vector3 position)
 		{
 			mousePosition = position;
-			buttonsHeld.Remove(button);
 			buttonsUp.Add(button);
 		}
 
@@ -68,24 +45,15 @@ namespace UnityEngine
 			keysDown.Add(key);
 		}
 
-		public static void ReleaseKey(KeyCode key)
-		{
-			keysHeld.Remove(key);
-			keysUp.Add(key);
-		}
-
 		internal static void EndFrame()
 		{
-			buttonsDown.Clear();
 			buttonsUp.Clear();
 			keysDown.Clear();
-			keysUp.Clear();
 		}
 
 		internal static void ResetState()
 		{
 			EndFrame();
-			buttonsHeld.Clear();
 			keysHeld.Clear();
 			mousePosition = Vector3.zero;
 		}

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.PlayerPrefs and Application (engine not available here): prefs in memory, written under persistentDataPath on Save.
+// Stand-in for UnityEngine.PlayerPrefs and Application (engine not available here): prefs in memory, read from the file
+// under persistentDataPath on first use and written there on Save.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -38,7 +39,24 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		static readonly Dictionary<string, string> values = new Dictionary<string, string>();
+		static readonly Dictionary<string, string> memory = new Dictionary<string, string>();
+		static bool loaded;
+
+		// What was saved is read on first use, as the player does when it starts.
+		static Dictionary<string, string> values
+		{
+			get
+			{
+				if (!loaded)
+				{
+					loaded = true;
+					if (File.Exists(FilePath))
+						foreach (KeyValuePair<string, string> pair in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)))
+							memory[pair.Key] = pair.Value;
+				}
+				return memory;
+			}
+		}
 
 		static string FilePath
 		{
@@ -87,7 +105,8 @@ namespace UnityEngine
 
 		public static void DeleteAll()
 		{
-			values.Clear();
+			memory.Clear();
+			loaded = true;
 		}
 
 		public static void Save()
@@ -96,13 +115,11 @@ namespace UnityEngine
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
 		}
 
-		// Host side: drops what is in memory and reads what was saved, as a restart of the player would.
+		// Host side: drops what is in memory, as a restart of the player would; what was saved is read on next use.
 		public static void Reload()
 		{
-			values.Clear();
-			if (File.Exists(FilePath))
-				foreach (KeyValuePair<string, string> pair in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)))
-					values[pair.Key] = pair.Value;
+			memory.Clear();
+			loaded = false;
 		}
 	}
 }

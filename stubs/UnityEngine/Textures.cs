@@ -1,5 +1,8 @@
 // Stand-in for UnityEngine's Texture2D pixels, RenderTexture and a camera's target texture (engine not available here):
 // nothing is drawn; a render texture holds the colour it was last cleared to, and reading it copies that colour.
+// LoadImage decodes PNG and JPEG through the StbImageSharp package.
+using StbImageSharp;
+
 namespace UnityEngine
 {
 	public enum TextureFormat { RGB24, RGBA32, ARGB32 }
@@ -23,14 +26,28 @@ namespace UnityEngine
 		{
 		}
 
-		// Takes the size from a PNG's header; the picture itself is not decoded.
+		// Decodes the picture (PNG or JPEG) into the texture's size and pixels, rows from the bottom; false, and the texture
+		// unchanged, if it cannot be decoded.
 		public bool LoadImage(byte[] data)
 		{
-			if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G')
+			ImageResult image;
+			try
+			{
+				image = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha);
+			}
+			catch (System.Exception)
+			{
 				return false;
-			width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-			height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-			pixels = null;
+			}
+			width = image.Width;
+			height = image.Height;
+			pixels = new Color[width * height];
+			for (int y = 0; y < height; y++)
+				for (int x = 0; x < width; x++)
+				{
+					int i = ((height - 1 - y) * width + x) * 4;
+					pixels[y * width + x] = new Color(image.Data[i] / 255f, image.Data[i + 1] / 255f, image.Data[i + 2] / 255f, image.Data[i + 3] / 255f);
+				}
 			return true;
 		}
 

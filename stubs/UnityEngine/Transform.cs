@@ -173,12 +173,6 @@ namespace UnityEngine
 			return b == 0f ? a : a / b;
 		}
 
-		public void SetPositionAndRotation(Vector3 newPosition, Quaternion newRotation)
-		{
-			position = newPosition;
-			rotation = newRotation;
-		}
-
 		public Transform GetChild(int index)
 		{
 			return children[index];
@@ -203,11 +197,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		public Transform FindChild(string path)
-		{
-			return Find(path);
-		}
-
 		public bool IsChildOf(Transform other)
 		{
 			for (Transform t = this; t != null; t = t.parentValue)
@@ -229,22 +218,6 @@ namespace UnityEngine
 			parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
 		}
 
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in children.ToArray())
-				child.SetParent(null, true);
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return children.ToArray().GetEnumerator();
@@ -263,21 +236,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return localToWorldMatrix.MultiplyVector(vector);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			return worldToLocalMatrix.MultiplyVector(vector);
 		}
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)

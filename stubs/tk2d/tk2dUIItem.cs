@@ -1,4 +1,5 @@
-// Stand-in for 2D Toolkit's tk2dUIItem (library not available here): a button raising down, up, click and release.
+// Stand-in for 2D Toolkit's tk2dUIItem (library not available here): a button raising down, up, click and release;
+// click only when the touch is released over the item's 2D collider (an item without one takes the host at its word).
 using System;
 using UnityEngine;
 
@@ -56,7 +57,7 @@ public class tk2dUIItem : MonoBehaviour
 		Press(screenPosition);
 	}
 
-	// Host side: the touch comes up over this item: up, click, then release (a disabled item raises none).
+	// Host side: the touch comes up: up, click if over this item, then release (a disabled item raises none).
 	public void HostRelease(Vector2 screenPosition)
 	{
 		Input.ReleaseMouse(0, screenPosition);
@@ -85,13 +86,27 @@ public class tk2dUIItem : MonoBehaviour
 		{
 			OnUp?.Invoke();
 			OnUpUIItem?.Invoke(this);
-			OnClick?.Invoke();
-			OnClickUIItem?.Invoke(this);
+			if (IsOver(screenPosition))
+			{
+				OnClick?.Invoke();
+				OnClickUIItem?.Invoke(this);
+			}
 			OnRelease?.Invoke();
 			OnReleaseUIItem?.Invoke(this);
 		}
 		if (parentUIItem != null)
 			parentUIItem.ReleaseOver(screenPosition);
+	}
+
+	bool IsOver(Vector2 screenPosition)
+	{
+		Collider2D area = GetComponent<Collider2D>();
+		if (area == null || Camera.main == null)
+			return true;
+		Bounds bounds = area.bounds;
+		Vector3 point = Camera.main.ScreenToWorldPoint(screenPosition);
+		point.z = bounds.center.z;
+		return bounds.Contains(point);
 	}
 }
 

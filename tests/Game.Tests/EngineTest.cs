@@ -36,4 +36,21 @@ public abstract class EngineTest
 	{
 		EngineHost.Run(seconds);
 	}
+
+	/// <summary>What the engine and the game write to the console while the action runs.</summary>
+	protected static string Logged(Action run)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			run();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,20 +10,27 @@ public class FateToolsTests : EngineTest
 		return new GameObject(name).AddComponent<T>();
 	}
 
-	[Fact]
-	public void DebugToolsRunTheirGuiWithoutError()
+	// A press on a control of the debug GUI (by its text), seen in the next OnGUI pass.
+	static void Press(string control)
 	{
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		RigsReview review;
-		try
+		GUILayout.HostPress(control);
+		EngineHost.Step(1 / 30f);
+	}
+
+	[Fact]
+	public void DebugToolsRunTheirGuiAndTheirButtonsDoTheirWork()
+	{
+		RigsReview review = null;
+		FateAnimator swap = null;
+		GameObject tools = null;
+		string log = Logged(() =>
 		{
 			Ui<BraviRix>("BraviRix");
 			Ui<Camera>("Cam").tag = "MainCamera";
 			TestRigs.RegisterDaldedor(DaldedorID.Eevee);
-			TestRigs.Animator("Swap", new[] { "Face" }, new[] { "Default" });
-			GameObject tools = new GameObject("Tools");
+			TestRigs.RegisterDaldedor(DaldedorID.Pikachu);
+			swap = TestRigs.Animator("Swap", new[] { "Face" }, new[] { "Default" });
+			tools = new GameObject("Tools");
 			tools.SetActive(false);
 			tools.AddComponent<FateExampleGUI>();
 			tools.AddComponent<SwapTestGUI>();
@@ -39,14 +45,17 @@ public class FateToolsTests : EngineTest
 			review.footer = Ui<Text>("Footer");
 			tools.SetActive(true);
 			Frames(2.5f);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		Assert.DoesNotContain("Exception", log.ToString());
+			Press("Pikachu");
+			Press("Load");
+			Press("Hide");
+			Press("1");
+		});
+		Assert.DoesNotContain("Exception", log);
 		Assert.Equal(Enum.GetValues(typeof(DaldedorID)).Length, review.content.childCount);
 		Assert.Equal("Eevee\nGroomingIdleSad", review.header.text);
 		Assert.Equal("Rig Supports:\nGrooming | Feeding | Tunes | Celebration", review.footer.text);
+		Assert.Equal(new[] { "Eevee", "Pikachu" }, Array.ConvertAll(tools.GetComponentsInChildren<DaldedorRig>(), r => r.name));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<FateAnimator>(), a => !a.visible);
+		Assert.Equal("swaptest-head-0001", swap.transform.Find("0-Face").GetComponent<FateSprite>().overrideSpriteName);
 	}
 }

@@ -46,8 +46,7 @@ public class FlashlightTests : EngineTest
 		flashlightGame.bigFlashlight = GameScenes.Obj("BigFlashlight", null);
 		flashlightGame.roundGroupPrefabs = new[] { GameScenes.Prefab("Group") };
 		GameScenes.Obj("Pikachu", flashlightGame.roundGroupPrefabs[0]);
-		flashlightGame.bigBursts = new[] { GameScenes.Obj("Burst", null) };
-		GameScenes.Obj("Particles", flashlightGame.bigBursts[0], typeof(ParticleSystem));
+		flashlightGame.bigBursts = new[] { GameScenes.Obj("Burst", null, typeof(ParticleSystem)) };
 		game.AddComponent<UIManager_Flashlight>();
 		game.SetActive(true);
 		Frames(0.3f);
@@ -74,31 +73,36 @@ public class FlashlightTests : EngineTest
 	[Fact]
 	public void SixFindsFillTheTrayAndCompleteTheRound()
 	{
-		Build();
-		Frames(9);
-		Assert.True(Flashlight.guided);
-
-		Daldedor_Flashlight[] hidden = FlashlightGame.instance.daldedorArray;
-		Assert.Equal(6, hidden.Count(h => h.rig));
 		bool complete = false;
 		Action done = () => complete = true;
-		EventController.Instance.OnRoundComplete += done;
-		darkness.HostPress(Under(hidden[0]));
-		Assert.False(Flashlight.guided);
-		foreach (Daldedor_Flashlight creature in hidden)
+		string log = Logged(() =>
 		{
-			float before = FlashlightGame.progress;
-			Hold(creature, 1.8f);
-			Assert.True(creature.found);
-			Assert.Equal(1f, TrayFade(creature));
-			Assert.True(FlashlightGame.progress > before);
-		}
-		darkness.HostRelease(Under(hidden[5]));
-		Frames(4.5f);
-		EventController.Instance.OnRoundComplete -= done;
+			Build();
+			Frames(9);
+			Assert.True(Flashlight.guided);
+
+			Daldedor_Flashlight[] hidden = FlashlightGame.instance.daldedorArray;
+			Assert.Equal(6, hidden.Count(h => h.rig));
+			EventController.Instance.OnRoundComplete += done;
+			darkness.HostPress(Under(hidden[0]));
+			Assert.False(Flashlight.guided);
+			foreach (Daldedor_Flashlight creature in hidden)
+			{
+				float before = FlashlightGame.progress;
+				Hold(creature, 1.8f);
+				Assert.True(creature.found);
+				Assert.Equal(1f, TrayFade(creature));
+				Assert.True(FlashlightGame.progress > before);
+			}
+			darkness.HostRelease(Under(hidden[5]));
+			Frames(4.5f);
+			EventController.Instance.OnRoundComplete -= done;
+		});
+		Assert.DoesNotContain("Exception", log);
 		Assert.Equal(1f, FlashlightGame.progress);
 		Assert.True(complete);
 		Assert.False(Flashlight.guided);
+		Assert.True(FlashlightGame.instance.bigBursts[0].activeSelf);
 	}
 
 	[Fact]

@@ -178,6 +178,23 @@ public class GroomingTests : EngineTest, IDisposable
 		Assert.Equal(1f / 3, progress[progress.Count - 1], 4);
 	}
 
+	// The creature's animator runs first (its execution order), so the mud sits on its moving layer in every frame.
+	[Fact]
+	public void TheMudFollowsItsLayerInTheSameFrame()
+	{
+		Scene(GroomingToolID.sponge);
+		List<GroomingEffect> mud = GroomingGame.daldedor.effectList;
+		Assert.Equal(2, mud.Count);
+		for (int frame = 0; frame < 10; frame++)
+		{
+			Vector3 before = mud[0].alignSprite.transform.position;
+			Frames(1f / 30);
+			Assert.NotEqual(before, mud[0].alignSprite.transform.position);
+			foreach (GroomingEffect effect in mud)
+				Assert.Equal(effect.alignSprite.transform.position, effect.transform.parent.position);
+		}
+	}
+
 	[Fact]
 	public void AStageAdvancesOnlyOnceAllItsEffectsAreCleared()
 	{

@@ -74,6 +74,8 @@ public class PlaygroundTests : EngineTest
 		scroll.backgroundUIItem = At(tray, "Scroll/Background").AddComponent<tk2dUIItem>();
 		scroll.backgroundUIItem.transform.localPosition = new Vector3(1024, 0);
 		scroll.backgroundUIItem.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2048, 300);
+		scroll.backgroundUIItem.registerPressFromChildren = true;
+		scroll.VisibleAreaLength = 1752;
 		for (int i = 1; i <= 3; i++)
 			At(tray, "ProgressIcons/Icon" + i);
 
@@ -150,6 +152,29 @@ public class PlaygroundTests : EngineTest
 		Assert.False(spot.occupied);
 		Assert.Equal(0f, progress);
 		Assert.Equal(home, pikachu.transform.position);
+	}
+
+	// Twelve creatures unlocked: the last thumb lies past the tray's right end until the tray is dragged along, which
+	// goes no further than the content's end, nor back past its start.
+	[Fact]
+	public void ADragAlongTheTrayScrollsItWithinItsContentAndTheLastThumbReachesAToy()
+	{
+		DaldedorUnlocks.UnlockDaldedor(DaldedorID.Bulbasaur);
+		TestRigs.RegisterDaldedor(DaldedorID.ZygardeCore);
+		PlaygroundDaldedorSpot spot = Scene(typeof(PlaygroundToy_Stand)).spots[0];
+		Frames(0.5f);
+		tk2dUIItem background = thumbs.parent.Find("Background").GetComponent<tk2dUIItem>();
+		tk2dUIItem last = Thumb(DaldedorID.ZygardeCore);
+		Assert.True(last.transform.position.x > 1024);
+
+		Drag(background, new Vector2(-3000, -600));
+		Assert.Equal(1752 - 12 * 315f, thumbs.localPosition.x);
+		Assert.InRange(last.transform.position.x, -1024, 1024);
+		Drag(last, last.transform.position + Vector3.up * 100, spot.transform.position);
+		Assert.Equal("ZygardeCore", spot.daldedorRig.name);
+
+		Drag(background, new Vector2(3000, -600));
+		Assert.Equal(0f, thumbs.localPosition.x);
 	}
 
 	[Theory]

@@ -31,7 +31,8 @@ public class RegistryTests : EngineTest
 		registry.introStars = GameScenes.Obj("IntroStars", screen, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		registry.spotlightWide = GameScenes.Obj("SpotlightWide", screen, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
 		registry.spotlightNarrow = GameScenes.Obj("SpotlightNarrow", screen, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
-		registry.nextButton = next = GameScenes.Obj("NextButton", screen, typeof(tk2dUIItem)).GetComponent<tk2dUIItem>();
+		registry.nextButton = next = GameScenes.Obj("NextButton", screen, typeof(tk2dUIItem), typeof(BoxCollider2D)).GetComponent<tk2dUIItem>();
+		next.GetComponent<BoxCollider2D>().size = new Vector2(100, 100);
 		registry.prevButton = prev = GameScenes.Obj("PrevButton", screen, typeof(tk2dUIItem)).GetComponent<tk2dUIItem>();
 		screen.SetActive(true);
 		Frames(settle);
@@ -54,10 +55,15 @@ public class RegistryTests : EngineTest
 		Assert.Equal(spots.OrderBy(s => !s.daldedorData.unlocked).ThenBy(s => s.daldedorData.number), spots);
 	}
 
+	// A touch that slides off the button before it lifts is no click.
 	[Fact]
 	public void NextAndPrevButtonsStepTheCarousel()
 	{
 		Build();
+		Vector2 onNext = GameScenes.ToScreen(next.transform.position);
+		next.HostPress(onNext);
+		Frames(0.1f);
+		next.HostRelease(onNext + new Vector2(100, 0));
 		GameScenes.Tap(next);
 		GameScenes.Tap(next);
 		GameScenes.Tap(prev);
