@@ -61,7 +61,7 @@ public class tk2dUIItem : MonoBehaviour
 	public void HostRelease(Vector2 screenPosition)
 	{
 		Input.ReleaseMouse(0, screenPosition);
-		ReleaseOver(screenPosition);
+		ReleaseAt(screenPosition);
 	}
 
 	void Press(Vector2 screenPosition)
@@ -76,7 +76,7 @@ public class tk2dUIItem : MonoBehaviour
 			parentUIItem.Press(screenPosition);
 	}
 
-	void ReleaseOver(Vector2 screenPosition)
+	void ReleaseAt(Vector2 screenPosition)
 	{
 		if (!pressed)
 			return;
@@ -95,7 +95,7 @@ public class tk2dUIItem : MonoBehaviour
 			OnReleaseUIItem?.Invoke(this);
 		}
 		if (parentUIItem != null)
-			parentUIItem.ReleaseOver(screenPosition);
+			parentUIItem.ReleaseAt(screenPosition);
 	}
 
 	bool IsOver(Vector2 screenPosition)
