@@ -27,7 +27,6 @@ public class AnimeObjectAtPos : MonoBehaviour
 		if(fateObj == null) fateObj = GetComponent<FateAnimator>();
 
 		uiItem = GetComponent<tk2dUIItem>();
-		if(uiItem != null) uiItem.OnDown += OnDown;
 	}
 
 	void OnDown()

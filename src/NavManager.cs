@@ -188,6 +188,7 @@ public class NavManager : MonoBehaviour
 	{
 		EnableButtons();
 		intro.SetActive(false);
+		StopCoroutine("ShowIntoHostRoutine");
 		introHost.gameObject.SetActive(false);
 	}
 	
@@ -205,8 +206,7 @@ public class NavManager : MonoBehaviour
 	{
 		introHostVOLines = voLines;
 		introHostPoses = poses;
-		// Started by name; StopCoroutine("ShowIntoHostRoutine") would be needed to cancel it, and
-		// the string must match the method name exactly.
+		// Started by name, so HandleIntroEnd can stop it by the same name.
 		StartCoroutine("ShowIntoHostRoutine");
 	}
 	

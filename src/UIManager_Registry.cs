@@ -449,9 +449,9 @@ public class UIManager_Registry : UIManager {
                     BraviRix.instance.PlayVO("egg_02", BraviRixVO.All);
                 }
             } else {
-                // The move goes to either spot.index or the same spot one lap back, whichever is
-                // nearer targetIndex. Because AdjustCarousel wraps, both render the same.
-                var target = Mathf.Abs(targetIndex - spot.index) < Mathf.Abs(targetIndex - (spot.index - spots.Length)) ? spot.index : spot.index - spots.Length;
+                // The move goes to the same spot in the lap nearest targetIndex. Because
+                // AdjustCarousel wraps, every lap renders the same.
+                var target = spot.index + Mathf.RoundToInt((targetIndex - spot.index) / spots.Length) * spots.Length;
                 GotoIndex(target);
             }
         }

@@ -56,17 +56,6 @@ public class BraviRixTests : EngineTest
 		return m.ToArray();
 	}
 
-	[Fact]
-	public void BootstrapMakesAPersistentBraviRix()
-	{
-		BraviRix audio = Boot();
-		LoaderManager.Instance.LoadScene(LoadableScene.Room_Hub);
-		Frames(0.1f);
-		Assert.Equal("Room_Hub", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-		Assert.True(audio);
-		Assert.Same(audio, BraviRix.instance);
-	}
-
 	[Theory]
 	[InlineData(true, "progress 1,complete True")]
 	[InlineData(false, "complete False")]

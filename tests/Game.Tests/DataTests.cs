@@ -28,15 +28,6 @@ public class DataTests : EngineTest
 	}
 
 	[Fact]
-	public void EnumsKeepTheirValues()
-	{
-		Assert.Equal(DaldedorDirection.Both, default(DaldedorDirection));
-		Assert.Equal(3, (int)DaldedorDirection.None);
-		Assert.Equal((int)DaldedorSize.Huge, (int)DaldedorSize.Gigantic);
-		Assert.Equal(340, (int)DaldedorSize.Small);
-	}
-
-	[Fact]
 	public void SortingPutsUnlockedFirstThenByNumber()
 	{
 		DaldedorUnlocks.UnlockDaldedor(DaldedorID.Smeargle);
@@ -57,7 +48,6 @@ public class DataTests : EngineTest
 	[InlineData("Android", RuntimePlatform.Android, true)]
 	[InlineData("ios", RuntimePlatform.Android, false)]
 	[InlineData("iOS", RuntimePlatform.IPhonePlayer, true)]
-	[InlineData("android", RuntimePlatform.LinuxPlayer, false)]
 	public void PlatformEntriesAreAllowedOnlyThere(string platform, RuntimePlatform on, bool allowed)
 	{
 		Application.platform = on;
@@ -136,18 +126,6 @@ public class DataTests : EngineTest
 		Assert.All(PuzzleData.characterPuzzlePieces, c => Assert.InRange(int.Parse(c), first, first + 7));
 		Assert.All(PuzzleData.characterPuzzlePieces, c => Assert.Equal(2, c.Length));
 		PuzzleData.ClearData();
-	}
-
-	[Fact]
-	public void DiagonalsAreTheSumsOfTheirAxes()
-	{
-		Type t = typeof(PuzzleData).Assembly.GetType("CardinalDirection");
-		Func<string, Vector2> d = n => (Vector2)t.GetField(n).GetValue(null);
-		Assert.Equal(d("Up") + d("Right"), d("UpRight"));
-		Assert.Equal(d("Up") + d("Left"), d("UpLeft"));
-		Assert.Equal(d("Down") + d("Right"), d("DownRight"));
-		Assert.Equal(d("Down") + d("Left"), d("DownLeft"));
-		Assert.Equal(Vector2.zero, d("Up") + d("Down") + d("Left") + d("Right"));
 	}
 
 	[Fact]

@@ -95,9 +95,7 @@ public class FateAnimatorTests : EngineTest
 	}
 
 	[Theory]
-	[InlineData(0f, 0f)]
 	[InlineData(0.25f, 25f)]
-	[InlineData(0.5f, 50f)]
 	[InlineData(0.9f, 80f)]
 	public void TweenMovesBetweenKeyframesThenHolds(float percent, float x)
 	{

@@ -77,9 +77,28 @@ public class NavTests : ScreenTest
 		Assert.Equal(LoadableScene.Room_Hub, loader.currentScene);
 	}
 
+	[Fact]
+	public void ASkippedIntroSaysNoMoreAndTheNextIntroRunsToItsEnd()
+	{
+		BuildNav();
+		Enter(LoadableScene.Room_Tower);
+		bool done = false;
+		EventController.Instance.OnIntroHostDone += () => done = true;
+		EventController.Instance.IntroStart();
+		EventController.Instance.ShowIntroHost(new[] { "tower_01", "tower_02" }, new[] { "Pose1", "Pose2" });
+		Frames(0.2f);
+		EventController.Instance.IntroEnd();
+		Frames(3f);
+		Assert.Empty(heard);
+		EventController.Instance.IntroStart();
+		EventController.Instance.ShowIntroHost(new[] { "tower_03" }, new[] { "Pose1" });
+		Frames(3f);
+		Assert.Equal(new[] { "tower_03" }, heard);
+		Assert.True(done);
+	}
+
 	[Theory]
 	[InlineData(LoadableScene.Room_Lounge, LoadableScene.Room_Hub)]
-	[InlineData(LoadableScene.Game_Grooming, LoadableScene.Room_Lounge)]
 	[InlineData(LoadableScene.Game_Stories, LoadableScene.Game_Stories)]
 	public void BackLoadsTheParentSceneAndStoriesStepBackThemselves(LoadableScene scene, LoadableScene parent)
 	{

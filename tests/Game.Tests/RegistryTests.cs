@@ -169,11 +169,12 @@ public class RegistryTests : EngineTest
 		Assert.Equal(new[] { "intro_10", "intro_11" }, heard);
 	}
 
-	// A full lap either way lands on the first spot again, where a tap names it instead of spinning back.
+	// A full lap either way lands on the first spot again, where a tap names it instead of spinning back, and a tap on
+	// its neighbour moves one spot on.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
-	public void AFullLapWrapsToTheFirstSpotAndATapThereNamesIt(bool forward)
+	public void AFullLapWrapsToTheFirstSpotWhereATapNamesItAndANeighbourIsOneSpotOn(bool forward)
 	{
 		Build();
 		for (int i = 0; i < 54; i++)
@@ -188,5 +189,8 @@ public class RegistryTests : EngineTest
 		Frames(1f);
 		Assert.Equal(forward ? 54f : -54f, registry.currentIndex);
 		Assert.Equal(new[] { "names_pikachu" }, heard);
+		GameScenes.Tap(spots[forward ? 1 : 53].button);
+		Frames(1f);
+		Assert.Equal(forward ? 55f : -55f, registry.currentIndex);
 	}
 }

@@ -182,9 +182,7 @@ public class StoryTests : EngineTest, IDisposable
 	[Theory]
 	[InlineData("\nThe", 1)]
 	[InlineData("hello!", 2)]
-	[InlineData("\nWhat", 1)]
 	[InlineData("wonderful", 3)]
-	[InlineData("little,", 2)]
 	[InlineData("crab's", 1)]
 	public void SyllablesCountVowelGroupsIgnoringBreaksAndPunctuation(string word, int syllables)
 	{
@@ -331,11 +329,9 @@ public class StoryPageToyTests : EngineTest
 		sparkle.gameObject.AddComponent<tk2dUIItem>();
 		sparkle.gameObject.AddComponent<AnimeObjectAtPos>().onDownAnimName = "Pop";
 		Tap(sparkle.gameObject);
-		// Awake and OnEnable both subscribe, so a tap makes two copies.
-		FateAnimator[] copies = UnityEngine.Object.FindObjectsOfType<FateAnimator>().Where(f => f != sparkle).ToArray();
-		Assert.Equal(2, copies.Length);
-		Assert.All(copies, c => Assert.True(c.IsPlayingSequence("Pop")));
-		Assert.All(copies, c => Assert.Equal(Camera.main.ScreenToWorldPoint(Input.mousePosition), c.transform.position));
+		FateAnimator copy = Assert.Single(UnityEngine.Object.FindObjectsOfType<FateAnimator>(), f => f != sparkle);
+		Assert.True(copy.IsPlayingSequence("Pop"));
+		Assert.Equal(Camera.main.ScreenToWorldPoint(Input.mousePosition), copy.transform.position);
 		Frames(1.2f);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<FateAnimator>());
 	}

@@ -2,8 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The creature rigs DaldedorLoader loads (kept apart from TestRigs.cs while DaldedorRig is out of
-/// the build; see Game.Tests.csproj).
+/// The creature rigs DaldedorLoader loads.
 /// </summary>
 public static partial class TestRigs
 {
