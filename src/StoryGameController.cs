@@ -164,6 +164,9 @@ public class StoryGameController : MonoBehaviour
 		SceneManager.sceneLoaded += OnSceneLoaded;
 		EventController.Instance.OnNavBackButton += NavBackButton;
 		EventController.Instance.OnContentResume += OnContentResume;
+		Init();
+		LoadBookNumber(UIManager_StoriesSelect.chosenBook);
+		StartOpenBook();
 	}
 
 	private void OnDestroy()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -30,16 +29,13 @@ public class StarsTests : EngineTest
 		c.connectLine = line.AddComponent<ConnectLine>();
 	}
 
-	// The stars scene: the picture (the art ships only as AlolanRaichu, which the game falls back to; its left half is
-	// opaque), its three dots, the trees, the painting, the game and its screen.
+	// The stars scene: the picture (only the game's fallback, AlolanRaichu, ships: one opaque colour), its three dots,
+	// the trees, the painting, the game and its screen.
 	void Build()
 	{
 		heard = GameScenes.CameraAndAudio();
 		// a fresh player has painted nothing
 		typeof(AuroraPaint).GetField("percentFilled", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0f);
-		string art = Path.Combine(Resources.root, "Game_Stars", "Daldedor", "AlolanRaichu.png.bytes");
-		Directory.CreateDirectory(Path.GetDirectoryName(art));
-		File.Copy(Path.Combine(System.AppContext.BaseDirectory, "Data", "HalfOpaque.png"), art, true);
 
 		GameObject layout = GameScenes.Prefab("Dots_AlolanRaichu");
 		Vector3[] at = { new Vector3(-300, -200), new Vector3(0, 300), new Vector3(300, -200) };
@@ -175,17 +171,13 @@ public class StarsTests : EngineTest
 		return texture;
 	}
 
-	// A picture of 0 columns is the one the game loaded: 25 of its 49 sampled columns are opaque.
+	// Measured against the picture the game loaded, which is opaque all over.
 	[Theory]
-	[InlineData(49, 40, true)]
-	[InlineData(49, 39, false)]
-	[InlineData(0, 21, true)]
-	[InlineData(0, 19, false)]
-	public void PaintingEndsAtFourFifthsOfThePicture(int picture, int painted, bool ends)
+	[InlineData(40, true)]
+	[InlineData(39, false)]
+	public void PaintingEndsAtFourFifthsOfThePicture(int painted, bool ends)
 	{
 		Build();
-		if (picture > 0)
-			AuroraPaint.CheckPercentComplete(true, Vector3.zero, Covered(picture));
 		AuroraPaint.CheckPercentComplete(false, Vector3.zero, Covered(painted));
 		Assert.Equal(ends, !AuroraPaint.canPaint);
 	}

@@ -14,6 +14,7 @@ public class StoryTests : EngineTest, IDisposable
 	static readonly string bundlePath = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
 	StoryGameController story;
 	GameObject openBook;
+	GameObject shelf;
 
 	// A page scene holds its root, named for its page.
 	static void PageRoot(Scene scene, LoadSceneMode mode)
@@ -29,6 +30,7 @@ public class StoryTests : EngineTest, IDisposable
 	public void Dispose()
 	{
 		SceneManager.sceneLoaded -= PageRoot;
+		SceneManager.sceneLoaded -= Reader;
 		if (File.Exists(bundlePath))
 			File.Delete(bundlePath);
 	}
@@ -40,8 +42,9 @@ public class StoryTests : EngineTest, IDisposable
 		return root;
 	}
 
-	// The game started (with a bundle holding a 6 s narration of book 2's first page when asked) and the reader as its scene holds it.
-	void Reader(bool narration = false)
+	// The game started (with a bundle holding a 6 s narration of book 2's first page when asked) on the shelf, as its
+	// scene holds it: a title and the three books.
+	void Shelf(bool narration = false)
 	{
 		List<string> scenes = new List<string>(Enum.GetNames(typeof(LoadableScene)));
 		for (int b = 1; b <= 3; b++)
@@ -49,6 +52,7 @@ public class StoryTests : EngineTest, IDisposable
 				scenes.Add("StoryBook" + b + "_" + p);
 		SceneManager.SetBuildScenes(scenes.ToArray());
 		SceneManager.sceneLoaded += PageRoot;
+		SceneManager.sceneLoaded += Reader;
 		if (narration)
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(bundlePath));
@@ -63,7 +67,21 @@ public class StoryTests : EngineTest, IDisposable
 		typeof(GameStart).GetMethod("Start", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
 		BraviRix.instance.StartCoroutine(BraviRix.instance.DownloadAssetBundle());
 		Frames(0.2f);
+		LoaderManager.Instance.LoadScene(LoadableScene.Game_Stories_Select);
+		shelf = new GameObject("Shelf");
+		shelf.SetActive(false);
+		foreach (string item in new[] { "Title", "Book1", "Book2", "Book3" })
+			At(shelf, item).AddComponent<tk2dUIItem>();
+		shelf.AddComponent<UIManager_StoriesSelect>();
+		shelf.SetActive(true);
+		Frames(0.1f);
+	}
 
+	// The reader as its scene holds it, built as the scene loads.
+	void Reader(Scene scene, LoadSceneMode mode)
+	{
+		if (scene.name != "Game_Stories")
+			return;
 		story = new GameObject("Reader").AddComponent<StoryGameController>();
 		story.syllableCounter = story.gameObject.AddComponent<SyllableCounter>();
 		openBook = story.openBook = new GameObject("OpenBook");
@@ -93,22 +111,27 @@ public class StoryTests : EngineTest, IDisposable
 		At(word, "Text").AddComponent<RectTransform>().sizeDelta = new Vector2(100, 50);
 		word.transform.GetChild(0).gameObject.AddComponent<Text>();
 		EngineHost.RegisterPrefab("Game_Stories/TextUI_Prefab", word);
-		story.Init();
 	}
 
-	void Open(int book)
+	// A tap on the item, then the frames a book opening or a page turn takes.
+	void Tap(GameObject root, string item)
 	{
-		story.LoadBookNumber(book);
-		story.StartOpenBook();
-		for (int i = 0; i < 100 && (i == 0 || story.isLoading); i++) Frames(0.1f);
+		tk2dUIItem ui = root.transform.Find(item).GetComponent<tk2dUIItem>();
+		ui.HostPress(Vector2.zero);
+		ui.HostRelease(Vector2.zero);
+		for (int i = 0; i < 100 && (i == 0 || (story != null && story.isLoading)); i++) Frames(0.1f);
+	}
+
+	// The book chosen on the shelf, open at its first page.
+	void Open(int book, bool narration = false)
+	{
+		Shelf(narration);
+		Tap(shelf, "Book" + book);
 	}
 
 	void Turn(string button)
 	{
-		tk2dUIItem item = openBook.transform.Find(button).GetComponent<tk2dUIItem>();
-		item.HostPress(Vector2.zero);
-		item.HostRelease(Vector2.zero);
-		for (int i = 0; i < 100 && (i == 0 || story.isLoading); i++) Frames(0.1f);
+		Tap(openBook, button);
 	}
 
 	Text[] Words()
@@ -117,20 +140,23 @@ public class StoryTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void ChoosingABookLoadsItsTextAndCover()
+	public void ABookTappedOnTheShelfOpensAtItsFirstPage()
 	{
-		Reader();
-		story.LoadBookNumber(3);
-		Assert.StartsWith("Ember lived", StoryLoaderData.pages[0]);
-		Assert.Equal("RedBack", story.bookBack.transform.Find("BookBackCover").GetComponent<tk2dSprite>().CurrentSprite.name);
-		Assert.Equal("MaskRed", story.innerMask.GetComponent<tk2dSprite>().CurrentSprite.name);
+		Shelf();
+		Tap(shelf, "Title");
+		Assert.Equal("Game_Stories_Select", SceneManager.GetActiveScene().name);
+		Tap(shelf, "Book2");
+		Assert.Equal("Game_Stories", SceneManager.GetActiveScene().name);
+		Assert.Equal(1, story.currentPageNum);
+		Assert.Equal("Deep", Words()[0].text);
+		Assert.Equal("stories_b2_01", BraviRix.instance.CurrentVOID);
+		Assert.Equal("GreenBack", story.bookBack.transform.Find("BookBackCover").GetComponent<tk2dSprite>().CurrentSprite.name);
 	}
 
 	[Fact]
 	public void OpeningNarratesPageOneHighlightingWordsBySyllable()
 	{
-		Reader(narration: true);
-		Open(2);
+		Open(2, narration: true);
 		Assert.Equal("stories_b2_01", BraviRix.instance.CurrentVOID);
 		Text[] words = Words();
 		Assert.Equal("Deep in the green forest lived Moss. Moss liked tall trees.", string.Join(" ", words.Select(w => w.text)));
@@ -147,7 +173,6 @@ public class StoryTests : EngineTest, IDisposable
 	[Fact]
 	public void NextAndPreviousTurnPages()
 	{
-		Reader();
 		Open(1);
 		Turn("BtnNext");
 		Assert.Equal(2, story.currentPageNum);
@@ -165,7 +190,6 @@ public class StoryTests : EngineTest, IDisposable
 	[InlineData(true)]
 	public void BackLeavesCompletingTheRoundOnceTheEndWasShown(bool readToEnd)
 	{
-		Reader();
 		Open(1);
 		bool completed = false;
 		EventController.Instance.OnRoundComplete += () => completed = true;
