@@ -131,6 +131,11 @@ public class GroomingTests : EngineTest, IDisposable
 			tool.HostRelease(Input.mousePosition);
 			Frames(0.5f);
 		}
+		// blown air would have crossed the screen and turned off there; nothing moves it here
+		FieldInfo state = typeof(WaterDrop).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance);
+		foreach (WaterDrop drop in Object.FindObjectsOfType<WaterDrop>())
+			if ((DropState)state.GetValue(drop) == DropState.air)
+				drop.gameObject.SetActive(false);
 		return stages;
 	}
 
