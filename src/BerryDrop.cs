@@ -123,9 +123,12 @@ public class BerryDrop : MonoBehaviour
         // The search starts 50 left and 250 below the release point and walks toward each collider
         // by one unit per pass until a point lands inside one.
         var pos = new Vector3(transform.position.x - 50, transform.position.y - 250, 0);
-        // If col is empty or no box is ever reached this loop never exits and freezes the frame,
-        // since it does not yield inside.
-        while (isPosFound == false)
+        var searchStart = pos;
+        // A walk longer than the screen's diagonal reaches no box (col is empty, misses every box,
+        // or colliders on opposite sides cancel), so the berry then drops at the search's start.
+        int passes = 0;
+        float maxPasses = ZB_Utilities.WorldSize().magnitude;
+        while (isPosFound == false && passes++ < maxPasses)
         {
             for (int i = 0; i < col.Length; i++)
             {
@@ -141,6 +144,8 @@ public class BerryDrop : MonoBehaviour
                 Debug.DrawRay(pos, dir, Color.red, 1);
             }
         }
+        if (isPosFound == false)
+            pos = searchStart;
 
         yield return null;
         // z of -1 keeps the berry in front while it falls.

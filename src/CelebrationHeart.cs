@@ -50,7 +50,7 @@ public class CelebrationHeart : MonoBehaviour {
 			transform.localScale = Vector3.zero;
 			
 			// From() makes the heart rise from 100 units below its rest position.
-			transform.DOMoveY(defaultPosition.y-100f, 1f).From();
+			transform.DOLocalMoveY(defaultPosition.y-100f, 1f).From();
 			
 			// Three pulses of 0.25s grow and 0.25s shrink, giving 1.5s in all, ending at 75%
 			// scale.

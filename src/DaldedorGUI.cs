@@ -53,7 +53,8 @@ public class DaldedorGUI : MonoBehaviour
         }
         GUILayout.Space(25);
 
-        if (GUILayout.Button("Turn...", GUILayout.Height(70)))
+        // Turn and Flip do nothing before a rig is loaded.
+        if (GUILayout.Button("Turn...", GUILayout.Height(70)) && FindObjectOfType<DaldedorRig>() != null)
         {
             DaldedorRig daldedorRig = FindObjectOfType<DaldedorRig>();
             DaldedorDirection direction = DaldedorDirection.Left;
@@ -63,7 +64,7 @@ public class DaldedorGUI : MonoBehaviour
             daldedorRig.Turn(direction);
         }
 
-        if (GUILayout.Button("Flip!", GUILayout.Height(70)))
+        if (GUILayout.Button("Flip!", GUILayout.Height(70)) && FindObjectOfType<DaldedorRig>() != null)
         {
             DaldedorRig daldedorRig = FindObjectOfType<DaldedorRig>();
             daldedorRig.Flip();

@@ -220,7 +220,7 @@ public class EggProgressIndicator : MonoBehaviour
 		egg.localPosition = originalEggLocalPosition;
 		egg.localScale = originalEggScale;
 		eggGlowSprite.color = eggGlowSprite.color.WithAlpha(0f);
-		eggShadowSprite.color = eggGlowSprite.color.WithAlpha(1f);
+		eggShadowSprite.color = eggShadowSprite.color.WithAlpha(1f);
 		circle.localScale = Vector3.one;
 		ShowFillParticles();
 		
@@ -228,6 +228,7 @@ public class EggProgressIndicator : MonoBehaviour
 		eggRays.Pause();
 		eggGlow.gameObject.SetActive(false);
 		
+		eggButton.enabled = true;
 		EventController.Instance.ResumeContent();
 	}
 	
@@ -605,7 +606,7 @@ public class EggProgressIndicator : MonoBehaviour
 		// fade bg out, move egg back
 		sequence.Insert(delay, eggFade.DOFade(0f, eggFadeTime).SetEase(Ease.InOutQuad));
 		
-		hatchBGZigZags.DOKill();
+		hatchBGZigZags.transform.DOKill();
 		sequence.Insert(delay, hatchBGBack.DOFade(0f, eggFadeTime).SetEase(Ease.InOutQuad));
 		sequence.Insert(delay, hatchBGZigZags.DOFade(0f, eggFadeTime).SetEase(Ease.InOutQuad));
 		
@@ -965,12 +966,12 @@ public class EggProgressIndicator : MonoBehaviour
 		sourcePoint.z = progressParticlesHolder.position.z;
 		
 		// Only the gain since the last progress spawns particles, e.g. going from 0.3 to 0.5 with
-		// a pool of 100 shows 20 particles; a gain below 0.01 shows none.
+		// a pool of 100 shows 20 particles; a gain below 0.01 still shows one.
 		float progressDelta = Mathf.Clamp01(percent - currentProgress);
 		
-		// When zero particles are shown, no sequence gets a completion callback, so the rays are
-		// never hidden, the egg button stays disabled and egg progress stays blocked.
-		int particlesToShow = Mathf.FloorToInt(progressParticlesPoolSize * progressDelta);
+		// At least one particle flies, since only the last one's completion hides the rays,
+		// re-enables the egg button and allows egg progress again.
+		int particlesToShow = Mathf.Max(1, Mathf.FloorToInt(progressParticlesPoolSize * progressDelta));
 		for(int i = 0; i < particlesToShow; i++)
 		{
 			// get the particle and its sequence

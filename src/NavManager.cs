@@ -160,8 +160,8 @@ public class NavManager : MonoBehaviour
 	void Update () 
 	{
 		// The hardware Escape key (Android back) goes through the same path as a tap, but only
-		// while the back button is enabled, so hidden or intro states ignore it.
-		if(backButton.enabled && Input.GetKeyDown(KeyCode.Escape))
+		// while the back button is enabled and its anchor shown, so hidden or intro states ignore it.
+		if(backButton.isActiveAndEnabled && Input.GetKeyDown(KeyCode.Escape))
 		{
 			HandleClick(backButton);
 		}

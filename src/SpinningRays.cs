@@ -28,7 +28,7 @@ public class SpinningRays : MonoBehaviour
 	// Transparent pale blue
 	public static Color paleAlphaBlue { 
 		get  {
-			return ZB_Colors.HexToColor (0xBCFFFEFFu);
+			return ZB_Colors.HexToColor (0xBCFFFE00u);
 		}
 	}
 
@@ -44,9 +44,7 @@ public class SpinningRays : MonoBehaviour
             ray.transform.parent = transform;
             ray.transform.localScale = Vector3.up * Random.Range(rayLength.x, rayLength.y) + Vector3.right * Random.Range(rayWidth.x, rayWidth.y);
             ray.transform.localPosition = Vector3.zero;
-            // Integer division: with 7 rays the step is 51 degrees, not 51.43, leaving a small gap
-            // at the end.
-            ray.transform.localRotation = Quaternion.Euler(0, 0, i * (360 / numRays));
+            ray.transform.localRotation = Quaternion.Euler(0, 0, i * (360f / numRays));
             rays[i] = ray;
         }
     }

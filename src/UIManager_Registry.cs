@@ -62,9 +62,10 @@ public class UIManager_Registry : UIManager {
         backgroundButton.OnDownUIItem -= MightDrag;
         backgroundButton.OnRelease -= StopDrag;
 
-        // This assumes CreateCarousel has filled spots. If the screen is disabled before that,
-        // spots is still null.
-        foreach (var spot in spots) {
+        // spots is null until CreateCarousel starts filling it, and holds nulls until it is done.
+        foreach (var spot in spots ?? new RegistrySpot[0]) {
+            if (spot == null)
+                continue;
             spot.OnRigLoaded -= HandleRigLoaded;
             spot.button.OnDownUIItem -= HandleSpotDown;
             spot.button.OnReleaseUIItem -= HandleSpotRelease;

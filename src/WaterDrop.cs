@@ -43,6 +43,7 @@ public class WaterDrop : MonoBehaviour
 		// Points the sprite along its direction of travel, measured from prevPosition.
 		float angle = ZB_Utilities.AngleFromPoints(prevPosition, transform.position, 0f);
 		transform.rotation = Quaternion.Euler(0,0,angle);
+		prevPosition = transform.position;
 
 		if (alpha < 1) {
 			// Air jets fade in over 0.1 s and water over 0.2 s.

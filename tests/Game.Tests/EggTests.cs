@@ -82,6 +82,18 @@ public class EggTests : EngineTest
 		Assert.Equal(new[] { 0.5f }, reported);
 	}
 
+	// A rise too small for a particle of its own still flies one, and so still reports.
+	[Fact]
+	public void ATinyRiseStillFliesAParticleAndReports()
+	{
+		Build();
+		EventController.Instance.RoundProgress(0.005f, Vector3.zero);
+		Frames(1f / 30f);
+		Assert.Single(FlyingParticles());
+		Frames(4f);
+		Assert.Equal(new[] { 0.005f }, reported);
+	}
+
 	[Fact]
 	public void ACompletedRoundAddsASavedCrackWhileContentIsPaused()
 	{

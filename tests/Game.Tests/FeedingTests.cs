@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -256,8 +257,11 @@ public class FeedingTests : EngineTest, IDisposable
 		Assert.Equal(BerryType.BerryTypes.Razz, picker.GenerateRandomBerryType(true, "Razz"));
 	}
 
-	[Fact]
-	public void ADroppedBerryFallsOntoTheGroundSplatsAndRegrowsAtItsStart()
+	// With no ground box to walk to, the search for one ends and the berry splats 250 below where it was let go.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void ADroppedBerryFallsOntoTheGroundSplatsAndRegrowsAtItsStart(bool groundGiven)
 	{
 		GameScene.Camera();
 		ParticleSystem splat = GameScene.Make("BerryParticle").AddComponent<ParticleSystem>();
@@ -273,15 +277,15 @@ public class FeedingTests : EngineTest, IDisposable
 		PlayFX fx = go.AddComponent<PlayFX>();
 		fx.particle = go.GetComponent<ParticleSystem>();
 		BerryDrop berry = go.AddComponent<BerryDrop>();
-		berry.col = new BoxCollider2D[] { ground };
+		berry.col = groundGiven ? new BoxCollider2D[] { ground } : new BoxCollider2D[0];
 		berry.scaleDownRatio = 0.5f;
 		Frames(0.1f);
 
-		GameScene.Drag(berry, new Vector3(100, 100, 0));
+		Assert.True(Task.Run(() => GameScene.Drag(berry, new Vector3(100, 100, 0))).Wait(10000), "the release never came back");
 		Assert.False(fx.particle.emission.enabled);
 		Frames(1.2f);
 		Assert.True(go.transform.GetChild(0).GetComponent<ParticleSystem>().isPlaying);
-		Assert.InRange(go.transform.position.y, -300f, -200f);
+		Assert.InRange(go.transform.position.y, groundGiven ? -300f : -160f, groundGiven ? -200f : -125f);
 		Frames(12f);
 		GameScene.Near(new Vector3(0, 300, -1), go.transform.position);
 		Assert.Equal(Vector3.one, go.transform.localScale);

@@ -169,6 +169,19 @@ public class RegistryTests : EngineTest
 		Assert.Equal(new[] { "intro_10", "intro_11" }, heard);
 	}
 
+	// Leaving before the carousel is built, or while it is being built, lets go of the skip button too.
+	[Theory]
+	[InlineData(0f)]
+	[InlineData(1f / 30)]
+	public void LeavingBeforeTheCarouselIsBuiltLetsGoOfTheSkipButton(float built)
+	{
+		Build(intro: true, settle: built);
+		registry.gameObject.SetActive(false);
+		EventController.Instance.SkipButton();
+		Frames(1f);
+		Assert.NotEqual(LoadableScene.Room_Hub, LoaderManager.Instance.currentScene);
+	}
+
 	// A full lap either way lands on the first spot again, where a tap names it instead of spinning back, and a tap on
 	// its neighbour moves one spot on.
 	[Theory]
