@@ -357,8 +357,7 @@ public class Constellation : MonoBehaviour
     void LoadDotsLayout(string dotsName, float delay = 1.5f)
     {
         GameObject dotsInst = StarsGame.LoadDotsLayout(dotsName);
-        // Read before the null check, so a missing layout fails here and not in the if below.
-        dotsTransform = dotsInst.transform;
+        dotsTransform = dotsInst ? dotsInst.transform : null;
 
         if (dotsInst)
         {

@@ -251,7 +251,7 @@ public class FateAnimator: MonoBehaviour
                         }
                         else
                         {
-                            _currentSequenceTime = currentSequence.duration - (_currentSequenceTime % currentSequence.duration);
+                            _currentSequenceTime = currentSequence.duration + (_currentSequenceTime % currentSequence.duration);
                         }
                         break;
                 }
@@ -500,15 +500,15 @@ public class FateAnimator: MonoBehaviour
             }
         }
 
-        // Runs after the per-layer pass, so every layer renderer ends the draw enabled or disabled
-        // by the animator's visible flag.
+        // Runs after the per-layer pass, so every layer renderer ends the draw disabled when the
+        // animator is not visible, and otherwise keeps its keyframe's visibility.
         if (layers != null)
         {
             foreach (GameObject layer in layers)
             {
                 if (layer.GetComponent<Renderer>() != null)
                 {
-                    layer.GetComponent<Renderer>().enabled = visible;
+                    layer.GetComponent<Renderer>().enabled &= visible;
                 }
             }
         }
@@ -848,7 +848,7 @@ public class FateAnimator: MonoBehaviour
         {
             foreach (FateLayerData layer in currentSequence.layers)
             {
-                if (layer.gameObject.activeSelf)
+                if (layer.gameObject != null && layer.gameObject.activeSelf)
                 {
                     MeshRenderer meshRenderer = layer.gameObject.GetComponent<MeshRenderer>();
                     if (meshRenderer != null)

@@ -34,7 +34,11 @@ public class FateSprite : tk2dSprite  {
   public string overrideSpriteName {
     set {
       _overrideSpriteName = value;
-      UpdateSprite(currentCollectionData, _overrideSpriteName, -1);
+      // The last item and frame are drawn again at once; clearing the previous item name lets
+      // them past the skip of an unchanged item and frame.
+      string libraryItemName = prevLibraryItemName;
+      prevLibraryItemName = null;
+      UpdateSprite(currentCollectionData, libraryItemName, prevFrameIndex);
     }
     get {
       return _overrideSpriteName;
@@ -186,6 +190,7 @@ public class FateSprite : tk2dSprite  {
       float xPrime = x * _mA - y * _mC;
       float yPrime = x * _mB - y * _mD;
 
+      if (p == 0) bounds.center = new Vector3(xPrime, -yPrime, def.positions[p].z * _scale.z);
       bounds.Encapsulate(new Vector3(xPrime, -yPrime, def.positions[p].z * _scale.z));
     }
     return bounds;

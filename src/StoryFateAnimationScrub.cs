@@ -36,7 +36,7 @@ public class StoryFateAnimationScrub : InputSplineController
 			{
 				base.transform.localScale = Vector3.one * (1f - num * this.scaleDownObj);
 			}
-			if (this.isAutoComplete && this.isBtnPressed)
+			if (this.isBtnPressed)
 			{
 				// Equal indices keep the previous direction, so a paused drag still auto-completes
 				// the way it last moved.

@@ -80,6 +80,8 @@ public class StoryGameController : MonoBehaviour
 
 	private List<GameObject> storyTextObjLeft = new List<GameObject>();
 
+	private Dictionary<CanvasScaler, Vector2> referenceResolutions = new Dictionary<CanvasScaler, Vector2>();
+
 	private GameObject cover;
 
 	private GameObject book;
@@ -295,7 +297,6 @@ public class StoryGameController : MonoBehaviour
 		{
 			BreakUpStoryText(true);
 			LoadStoryTextObjects(true);
-			isLoadingText = false;
 			CheckButtonsEnablingLeft();
 		}
 		Dictionary<string, object> contextData = new Dictionary<string, object>
@@ -606,6 +607,8 @@ public class StoryGameController : MonoBehaviour
 		pageTexture.Apply();
 		pageFront.mainTexture = pageTexture;
 		pageCam.ScreenCamera.targetTexture = null;
+		RenderTexture.active = active;
+		UnityEngine.Object.Destroy(targetTexture);
 	}
 
 	private IEnumerator OpenBook()
@@ -768,7 +771,13 @@ public class StoryGameController : MonoBehaviour
 		{
 			num = num2 / 10f * 1.1f;
 		}
-		canvasScaler.referenceResolution = new Vector2(canvasScaler.referenceResolution.x * num, canvasScaler.referenceResolution.y * num);
+		// Each scaler's own reference resolution is kept from its first page, so the scale is not
+		// applied again on every page.
+		if (!referenceResolutions.ContainsKey(canvasScaler))
+		{
+			referenceResolutions[canvasScaler] = canvasScaler.referenceResolution;
+		}
+		canvasScaler.referenceResolution = new Vector2(referenceResolutions[canvasScaler].x * num, referenceResolutions[canvasScaler].y * num);
 		float anchoredPosition = textBox.GetComponent<RectTransform>().anchoredPosition.x;
 		for (int i = 0; i < storyText.Count; i++)
 		{

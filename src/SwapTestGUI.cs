@@ -17,8 +17,8 @@ public class SwapTestGUI : MonoBehaviour {
       // Expects a child named "0-Face" with a FateSprite; if it is absent, Find returns null and
       // GetComponent throws.
       FateSprite sprite = fateAnimator.transform.Find("0-Face").GetComponent<FateSprite>();
-      // Null clears the override; the setter calls UpdateSprite, which returns early on a null
-      // name, so the default frame shows at the next frame update.
+      // Null clears the override; the setter draws the current frame again, so the default
+      // frame shows at once.
       sprite.overrideSpriteName = null;
     }
     if (GUILayout.Button("1")) {

@@ -55,6 +55,40 @@ public class FateAnimatorTests : EngineTest
 		done();
 	}
 
+	// The same animator rebuilt from its JSON as changed by edit.
+	static FateAnimator Rebuilt(System.Func<string, string> edit)
+	{
+		FateAnimator animator = Make();
+		animator.jsonText = new TextAsset(edit(animator.jsonText.text));
+		animator.Rebuild();
+		return animator;
+	}
+
+	[Fact]
+	public void AKeyframeMarkedInvisibleIsNotDrawn()
+	{
+		FateAnimator animator = Rebuilt(json => json.Replace("\"visible\":true", "\"visible\":false"));
+		Frames(0.1f);
+		Assert.False(animator.GetLayerSprite("Body").GetComponent<Renderer>().enabled);
+	}
+
+	[Fact]
+	public void BoundsSkipALayerWithoutFrames()
+	{
+		FateAnimator animator = Rebuilt(json => json.Replace("\"layers\":[", "\"layers\":[{\"name\":\"Empty\",\"frames\":[]},"));
+		Assert.True(animator.GetCurrentBounds().Contains(animator.GetLayerSprite("Body").transform.position));
+	}
+
+	[Fact]
+	public void AnOverrideSpriteShowsAtOnceAndClearingItShowsTheFrameAgain()
+	{
+		FateSprite sprite = Make().GetLayerSprite("Body");
+		sprite.overrideSpriteName = "part-0004";
+		Assert.Equal("part-0004", sprite.CurrentSprite.name);
+		sprite.overrideSpriteName = null;
+		Assert.Equal("part-0001", sprite.CurrentSprite.name);
+	}
+
 	[Fact]
 	public void LoopWrapsPastTheEnd()
 	{

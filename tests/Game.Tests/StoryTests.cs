@@ -185,6 +185,24 @@ public class StoryTests : EngineTest, IDisposable
 		Assert.False(SceneManager.GetSceneByName("StoryBook1_2").IsValid());
 	}
 
+	[Fact]
+	public void APageTurnRestoresTheActiveRenderTexture()
+	{
+		Open(1);
+		Turn("BtnNext");
+		Assert.Null(RenderTexture.active);
+	}
+
+	[Fact]
+	public void TextKeepsItsScaleFromPageToPage()
+	{
+		Open(1);
+		CanvasScaler scaler = openBook.transform.Find("StoryTextBG/Canvas").GetComponent<CanvasScaler>();
+		Vector2 resolution = scaler.referenceResolution;
+		Turn("BtnNext");
+		Assert.Equal(resolution, scaler.referenceResolution);
+	}
+
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
