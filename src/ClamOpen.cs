@@ -17,23 +17,20 @@ public class ClamOpen : MonoBehaviour
 
     private void OnEnable()
     {
-        // No null check here, so a missing tk2dUIItem throws on enable; Awake's subscription plus
-        // this one gives two handlers.
+        // No null check here, so a missing tk2dUIItem throws on enable.
         uiItem.OnDown += OnDown;
     }
 
     private void OnDisable()
     {
         uiItem.OnDown -= OnDown;
+        // Disabling stops the animation coroutine, so taps are taken again.
+        isPressed = false;
     }
 
     private void Awake()
     {
         uiItem = GetComponent<tk2dUIItem>();
-        if (uiItem != null)
-        {
-            uiItem.OnDown += OnDown;
-        }
     }
 
     private void OnDown()

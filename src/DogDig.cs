@@ -44,8 +44,6 @@ public class DogDig : MonoBehaviour
     private void Awake()
     {
         uiItem = GetComponent<tk2dUIItem>();
-        uiItem.OnDown += OnDown;
-        uiItem.OnRelease += OnRelease;
         // gemSprite must have an InputSplineController, used every tap and frame.
         gemSprite.gameObject.SetActive(false);
         GenerateRandomGemPress();
@@ -63,13 +61,12 @@ public class DogDig : MonoBehaviour
             StartCoroutine("KickSand");
             dogFate.Play();
 
-            // The int Random.Range excludes its max, so the last sfxFile entry is never picked; a
-            // one-entry array always plays index 0.
-            BraviRix.instance.PlaySound(sfxFile[Random.Range(0, sfxFile.Length - 1)], sfxLocation);
+            // The int Random.Range excludes its max, so any sfxFile entry can be picked.
+            BraviRix.instance.PlaySound(sfxFile[Random.Range(0, sfxFile.Length)], sfxLocation);
             if (gemSprite.GetComponent<InputSplineController>().isMoving == false)
             {
-                // Strictly less than: with numPressesNeeded 3 the gem appears on the fourth press.
-                if (numPressesNeeded < pressCount)
+                // With numPressesNeeded 3 the gem appears on the third press.
+                if (numPressesNeeded <= pressCount)
                 {
                     gemSprite.transform.GetComponent<InputSplineController>().PlayPath(true, true);
                     // Float Range(1,3) truncated gives 1 or 2 (3 only at the exact upper bound),

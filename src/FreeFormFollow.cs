@@ -15,9 +15,9 @@ public class FreeFormFollow : MonoBehaviour
     public GrabItem[] objs;
     private bool isProcessing;
     /// <summary>
-    /// Sized 3, so objs with more than three entries overflows this array.
+    /// One flag per entry of objs, sized in Start.
     /// </summary>
-    private bool[] isRocking = new bool[3];
+    private bool[] isRocking;
     public float delayMoveUpdateTime = 0.1f;
     public float currentWaitTime;
     public string sfxFile = string.Empty;
@@ -26,6 +26,7 @@ public class FreeFormFollow : MonoBehaviour
 
     private void Start()
     {
+        isRocking = new bool[objs.Length];
     }
 
     private void Update()
@@ -78,7 +79,8 @@ public class FreeFormFollow : MonoBehaviour
         // object's distance.
         Vector3 moveToPos = objs[grabIndex].transform.position - distances[grabIndex] + distances[index];
         moveToPos = new Vector3(moveToPos.x, moveToPos.y, objs[index].transform.position.z);
-        if (sfxFile != string.Empty)
+        // Restarted every frame, so the sound plays only when it is not already playing.
+        if (sfxFile != string.Empty && BraviRix.instance.IsSoundPlaying(sfxFile, sfxLocation) == false)
         {
             if (isSFXLoop)
             {

@@ -69,11 +69,6 @@ public class GrabMoveRB : MonoBehaviour
     {
         rb = GetComponent<Rigidbody2D>();
         uiItem = GetComponent<tk2dUIItem>();
-        if (uiItem != null)
-        {
-            uiItem.OnDown += OnDown;
-            uiItem.OnRelease += OnRelease;
-        }
     }
 
     private void FixedUpdate()

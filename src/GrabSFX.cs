@@ -29,11 +29,6 @@ public class GrabSFX : MonoBehaviour {
 
 	void Awake () {
 		uiItem = GetComponent<tk2dUIItem>();
-		if (uiItem != null)
-		{
-			uiItem.OnDown += OnDown;
-			uiItem.OnRelease += OnRelease;
-		}
 	}
 
 	void OnDown () {

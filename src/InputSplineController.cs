@@ -51,11 +51,6 @@ public class InputSplineController : MonoBehaviour
     private void Awake()
     {
         uiItem = GetComponent<tk2dUIItem>();
-        if (uiItem != null)
-        {
-            uiItem.OnDown += OnDown;
-            uiItem.OnRelease += OnRelease;
-        }
     }
 
     private void OnDown()
@@ -172,7 +167,8 @@ public class InputSplineController : MonoBehaviour
         isAutoPlay = true;
         isMoving = true;
         isObjToBeHidden = hideObjAtend;
-        // This overload keeps the current direction; it does not reset isMovingForward.
+        // This overload always plays forward, to the last point.
+        isMovingForward = true;
         endIndexPoint = pathCreator.points.Length;
         isIndexReset = resetIndex;
     }
@@ -196,7 +192,8 @@ public class InputSplineController : MonoBehaviour
 
     public void MoveToIndex(int posIndex, bool movingForward, bool resetIndex = false)
     {
-        endIndexPoint = posIndex;
+        // Going forward the object stops one short of endIndexPoint, so it is one past the target.
+        endIndexPoint = movingForward ? posIndex + 1 : posIndex;
         isAutoPlay = true;
         isMoving = true;
         isMovingForward = movingForward;
@@ -205,7 +202,7 @@ public class InputSplineController : MonoBehaviour
 
     public void UpdateEndPointIndex(int posIndex, bool movingForward)
     {
-        endIndexPoint = posIndex;
+        endIndexPoint = movingForward ? posIndex + 1 : posIndex;
         isMovingForward = movingForward;
     }
 

@@ -81,6 +81,8 @@ public class PlaygroundToy_TeeterTotter : PlaygroundToy {
 
 		if (tween != null) tween.Kill();
 		if (sequence != null) sequence.Kill();
+		// A killed hop never calls StopIgnoringSpotUpdate.
+		ignoreSpotUpdate = false;
 
 		sequence = DOTween.Sequence();
 
@@ -129,6 +131,8 @@ public class PlaygroundToy_TeeterTotter : PlaygroundToy {
 
 		if (tween != null) tween.Kill();
 		if (sequence != null) sequence.Kill();
+		// A killed hop never calls StopIgnoringSpotUpdate.
+		ignoreSpotUpdate = false;
 
 		sequence = DOTween.Sequence();
 

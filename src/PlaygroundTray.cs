@@ -545,7 +545,8 @@ public class PlaygroundTray : MonoBehaviour
             GameObject icon = progressIcons[i];
             if(i < placedItems.Count)
             {
-                if(!icon.activeSelf)
+                // An icon still shrinking from a hide is active, but is shown again too.
+                if(!icon.activeSelf || icon.transform.localScale != Vector3.one)
                 {
                     icon.SetActive(true);
                     // Killing running tweens stops a pending hide from disabling an icon that was

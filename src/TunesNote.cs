@@ -213,6 +213,9 @@ public class TunesNote : MonoBehaviour
 
   public void FallIn(float delay = 0)
   {
+    if (isRest)
+      return;
+
     softShadowSprite.DOFade(1, fallSpeed).SetDelay(delay);
     transform.DOLocalMove(staffPosition, fallSpeed).SetDelay(delay);
   }
@@ -249,8 +252,8 @@ public class TunesNote : MonoBehaviour
     {
       // The target y values are read when the sequence is built, so the note returns to where it
       // stood at that moment.
-      sequence.Append(transform.DOMoveY(transform.position.y + (moveAmount * moveMultiply), duration * moveMultiply)).SetEase(Ease.OutBounce);
-      sequence.Append(transform.DOMoveY(transform.position.y, duration * moveMultiply)).SetEase(Ease.OutBack);
+      sequence.Append(transform.DOMoveY(transform.position.y + (moveAmount * moveMultiply), duration * moveMultiply).SetEase(Ease.OutBounce));
+      sequence.Append(transform.DOMoveY(transform.position.y, duration * moveMultiply).SetEase(Ease.OutBack));
       moveMultiply *= .5f;
     }
     
@@ -269,8 +272,8 @@ public class TunesNote : MonoBehaviour
     }
 
     sequence = DOTween.Sequence();
-    sequence.Append(transform.DOScale(Vector3.one * 1.5f, duration)).SetEase(Ease.OutBack);
-    sequence.Append(transform.DOScale(Vector3.one, duration)).SetEase(Ease.OutBack);
+    sequence.Append(transform.DOScale(Vector3.one * 1.5f, duration).SetEase(Ease.OutBack));
+    sequence.Append(transform.DOScale(Vector3.one, duration).SetEase(Ease.OutBack));
     sequence.Play();
 
     burstSprite.gameObject.SetActive(true);

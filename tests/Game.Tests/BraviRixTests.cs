@@ -45,7 +45,7 @@ public class BraviRixTests : EngineTest
 		return audio;
 	}
 
-	static byte[] Wav(float seconds)
+	internal static byte[] Wav(float seconds)
 	{
 		int samples = (int)(seconds * 8000);
 		MemoryStream m = new MemoryStream();

@@ -281,6 +281,22 @@ public class PlaygroundTests : EngineTest
 	}
 
 	[Fact]
+	public void WhenTheHeavierRiderLeavesDuringTheOthersHopTheSeesawCarriesItDown()
+	{
+		PlaygroundToy seesaw = Scene(typeof(PlaygroundToy_TeeterTotter));
+		Transform left = seesaw.spots[0].transform;
+		Vector3 leftDown = left.position - seesaw.transform.position;
+		foreach (DaldedorID id in new[] { DaldedorID.Pikachu, DaldedorID.Snorlax })
+			Drag(Thumb(id), Thumb(id).transform.position + Vector3.up * 100, left.position);
+		Tap(seesaw.GetComponent<tk2dUIItem>());
+		Frames(0.1f);
+		// Snorlax is dragged off while Pikachu hops; the board drops Pikachu's side.
+		PlaygroundDaldedorSpot right = seesaw.spots[1];
+		Drag(right.button, right.transform.position + Vector3.down * 100, new Vector2(0, -600));
+		Assert.True(Vector3.Distance(leftDown, left.position - seesaw.transform.position) < 1);
+	}
+
+	[Fact]
 	public void DraggingThePlaygroundScrollsItRoundWithoutEnd()
 	{
 		Scene(typeof(PlaygroundToy_Stand));

@@ -238,6 +238,25 @@ public class StoryPageToyTests : EngineTest
 		return cam;
 	}
 
+	// The audio manager reads a bundle of the sound clips, a second each, as the title loads it.
+	static void Sounds(params string[] clips)
+	{
+		string bundle = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
+		Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+		using (ZipArchive zip = ZipFile.Open(bundle, ZipArchiveMode.Create))
+			foreach (string clip in clips)
+				using (Stream s = zip.CreateEntry("sfx/" + clip + ".wav").Open())
+					s.Write(BraviRixTests.Wav(1f));
+		BraviRix.instance.StartCoroutine(BraviRix.instance.DownloadAssetBundle());
+		Frames(0.1f);
+		File.Delete(bundle);
+	}
+
+	static int Playing(string clip)
+	{
+		return BraviRix.instance.GetComponents<AudioSource>().Count(s => s.isPlaying && s.clip.name == clip);
+	}
+
 	static void Drag(tk2dUIItem item, params Vector2[] to)
 	{
 		item.HostPress(Camera.main.WorldToScreenPoint(item.transform.position));
@@ -279,6 +298,30 @@ public class StoryPageToyTests : EngineTest
 		InputSplineController spline = PathDrag<InputSplineController>(onlyForward);
 		Drag(spline.GetComponent<tk2dUIItem>(), new Vector2(300, 0), new Vector2(0, 0));
 		Assert.Equal(endIndex, spline.currentIndex);
+	}
+
+	[Fact]
+	public void MovingToAPointAheadStopsAtThatPoint()
+	{
+		InputSplineController spline = PathDrag<InputSplineController>();
+		spline.MoveToIndex(2, true);
+		Frames(5f);
+		Assert.Equal(2, spline.currentIndex);
+		Assert.False(spline.isMoving);
+	}
+
+	[Fact]
+	public void PlayingThePathAfterTheWalkBackToTheStartGoesToItsEnd()
+	{
+		InputSplineController spline = PathDrag<InputSplineController>();
+		spline.isResetToStartPos = true;
+		Drag(spline.GetComponent<tk2dUIItem>(), new Vector2(300, 0));
+		Frames(6f);
+		Assert.Equal(0, spline.currentIndex);
+		spline.PlayPath(false);
+		Frames(6f);
+		Assert.Equal(3, spline.currentIndex);
+		Assert.False(spline.isMoving);
 	}
 
 	static void Tap(GameObject toy)
@@ -339,8 +382,8 @@ public class StoryPageToyTests : EngineTest
 			taps++;
 			Assert.True(dig.dogFate.IsPlaying() && dig.sandFate.IsPlaying());
 		}
-		// Two to five taps are needed, and the gem shows on the tap after.
-		Assert.InRange(taps, 3, 6);
+		// Two to five taps are needed, and the gem shows on the last of them.
+		Assert.InRange(taps, 2, 5);
 		Frames(3f);
 		Assert.False(dig.gemSprite.gameObject.activeSelf);
 	}
@@ -360,13 +403,13 @@ public class StoryPageToyTests : EngineTest
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<FateAnimator>());
 	}
 
-	[Fact]
-	public void DraggingOneOfAGroupBringsTheOthersAlong()
+	// A group of fish in a row, 100 apart, the first held and the pointer moved 200 up.
+	static FreeFormFollow Group(int count, string sfx = "")
 	{
-		Cam();
 		FreeFormFollow group = new GameObject("Group").AddComponent<FreeFormFollow>();
-		group.objs = new GrabItem[3];
-		for (int i = 0; i < 3; i++)
+		group.sfxFile = sfx;
+		group.objs = new GrabItem[count];
+		for (int i = 0; i < count; i++)
 		{
 			GameObject fish = new GameObject("Fish" + i, typeof(tk2dUIItem));
 			fish.transform.position = new Vector3(i * 100, 0);
@@ -375,9 +418,39 @@ public class StoryPageToyTests : EngineTest
 		}
 		group.objs[0].GetComponent<tk2dUIItem>().HostPress(Camera.main.WorldToScreenPoint(Vector3.zero));
 		Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0, 200));
-		Frames(3f);
-		for (int i = 0; i < 3; i++)
+		return group;
+	}
+
+	[Fact]
+	public void DraggingOneOfAGroupBringsTheOthersAlong()
+	{
+		Cam();
+		FreeFormFollow group = Group(4);
+		Assert.DoesNotContain("Exception", Logged(() => Frames(3f)));
+		for (int i = 0; i < 4; i++)
 			Assert.True(Vector2.Distance(group.objs[i].transform.position, new Vector2(i * 100, 200)) < 1);
+	}
+
+	[Fact]
+	public void DraggingAGroupPlaysItsSoundOnce()
+	{
+		Cam();
+		Sounds("swish");
+		Group(3, "swish");
+		Frames(0.5f);
+		Assert.Equal(1, Playing("swish"));
+	}
+
+	[Fact]
+	public void AGrabPlaysItsPickUpAndDropSoundsOnce()
+	{
+		Cam();
+		Sounds("ui_grab_item", "drop_item_ui");
+		GameObject berry = new GameObject("Berry", typeof(tk2dUIItem));
+		berry.AddComponent<GrabSFX>();
+		Tap(berry);
+		Assert.Equal(1, Playing("ui_grab_item"));
+		Assert.Equal(1, Playing("drop_item_ui"));
 	}
 
 	[Fact]
@@ -396,5 +469,18 @@ public class StoryPageToyTests : EngineTest
 		Frames(1f);
 		Assert.False(grab.isGrabbed);
 		Assert.Equal(x, stone.transform.position.x);
+	}
+
+	[Fact]
+	public void APressOnAPhysicsToyPlaysItsSoundOnce()
+	{
+		Cam();
+		Sounds("stone");
+		GameObject stone = new GameObject("Stone", typeof(Rigidbody2D), typeof(tk2dUIItem));
+		GrabMoveRB grab = stone.AddComponent<GrabMoveRB>();
+		grab.particles = new ParticleSystem[0];
+		grab.sfxFile = new[] { "stone" };
+		Tap(stone);
+		Assert.Equal(1, Playing("stone"));
 	}
 }
