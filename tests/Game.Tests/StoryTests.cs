@@ -243,6 +243,7 @@ public class StoryPageToyTests : EngineTest
 	{
 		string bundle = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
 		Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+		File.Delete(bundle);
 		using (ZipArchive zip = ZipFile.Open(bundle, ZipArchiveMode.Create))
 			foreach (string clip in clips)
 				using (Stream s = zip.CreateEntry("sfx/" + clip + ".wav").Open())
