@@ -9,7 +9,7 @@ using Xunit;
 public class BraviRixTests : EngineTest
 {
 	// Where Resources/BraviRixSettings.json points.
-	static readonly string bundlePath = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
+	internal static readonly string bundlePath = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
 	readonly List<string> heard = new List<string>();
 	int heardFrame;
 
@@ -23,13 +23,7 @@ public class BraviRixTests : EngineTest
 	BraviRix Boot(params (string entry, float seconds)[] entries)
 	{
 		if (entries.Length > 0)
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(bundlePath));
-			using (ZipArchive zip = ZipFile.Open(bundlePath, ZipArchiveMode.Create))
-				foreach (var (entry, seconds) in entries)
-					using (Stream s = zip.CreateEntry(entry).Open())
-						s.Write(Wav(seconds));
-		}
+			WriteBundle(entries);
 		typeof(GameStart).GetMethod("Start", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
 		BraviRix audio = BraviRix.instance;
 		audio.OnVOComplete += id => { heard.Add(id); heardFrame = Time.frameCount; };
@@ -45,7 +39,18 @@ public class BraviRixTests : EngineTest
 		return audio;
 	}
 
-	internal static byte[] Wav(float seconds)
+	// Writes the sound bundle, replacing any there: silent WAVs of the given seconds under the given entries.
+	internal static void WriteBundle(params (string entry, float seconds)[] entries)
+	{
+		Directory.CreateDirectory(Path.GetDirectoryName(bundlePath));
+		File.Delete(bundlePath);
+		using (ZipArchive zip = ZipFile.Open(bundlePath, ZipArchiveMode.Create))
+			foreach (var (entry, seconds) in entries)
+				using (Stream s = zip.CreateEntry(entry).Open())
+					s.Write(Wav(seconds));
+	}
+
+	static byte[] Wav(float seconds)
 	{
 		int samples = (int)(seconds * 8000);
 		MemoryStream m = new MemoryStream();

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.IO;
-using System.IO.Compression;
 using System.Reflection;
 using SimpleJSON;
 using UnityEngine;
@@ -121,19 +120,11 @@ public class DaldedorRigTests : EngineTest
 	[Fact]
 	public void RigLoadsItsSoundsThroughBraviRixAndUnloadsThemWhenDestroyed()
 	{
-		string bundle = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
-		Directory.CreateDirectory(Path.GetDirectoryName(bundle));
-		File.Delete(bundle);
-		using (ZipArchive zip = ZipFile.Open(bundle, ZipArchiveMode.Create))
-		using (BinaryWriter w = new BinaryWriter(zip.CreateEntry("sfx/daldedor/eevee_celebration.wav").Open()))
-		{
-			w.Write("RIFF".ToCharArray()); w.Write(8036); w.Write("WAVEfmt ".ToCharArray()); w.Write(16); w.Write((short)1); w.Write((short)1);
-			w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8); w.Write("data".ToCharArray()); w.Write(8000); w.Write(new byte[8000]);
-		}
+		BraviRixTests.WriteBundle(("sfx/daldedor/eevee_celebration.wav", 1f));
 		BraviRix audio = new GameObject("BraviRix").AddComponent<BraviRix>();
 		audio.StartCoroutine(audio.DownloadAssetBundle());
 		Frames(0.2f);
-		File.Delete(bundle);
+		File.Delete(BraviRixTests.bundlePath);
 		IDictionary clips = (IDictionary)typeof(BraviRix).GetField("clips", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(audio);
 
 		DaldedorRig rig = Load();

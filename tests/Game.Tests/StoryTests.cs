@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -11,7 +10,6 @@ using Xunit;
 
 public class StoryTests : EngineTest, IDisposable
 {
-	static readonly string bundlePath = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
 	StoryGameController story;
 	GameObject openBook;
 	GameObject shelf;
@@ -31,8 +29,8 @@ public class StoryTests : EngineTest, IDisposable
 	{
 		SceneManager.sceneLoaded -= PageRoot;
 		SceneManager.sceneLoaded -= Reader;
-		if (File.Exists(bundlePath))
-			File.Delete(bundlePath);
+		if (File.Exists(BraviRixTests.bundlePath))
+			File.Delete(BraviRixTests.bundlePath);
 	}
 
 	static GameObject At(GameObject root, string path)
@@ -54,16 +52,7 @@ public class StoryTests : EngineTest, IDisposable
 		SceneManager.sceneLoaded += PageRoot;
 		SceneManager.sceneLoaded += Reader;
 		if (narration)
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(bundlePath));
-			using (ZipArchive zip = ZipFile.Open(bundlePath, ZipArchiveMode.Create))
-			using (BinaryWriter w = new BinaryWriter(zip.CreateEntry("vo/game_stories/book2/stories_b2_01.wav").Open()))
-			{
-				w.Write("RIFF".ToCharArray()); w.Write(36 + 48000); w.Write("WAVEfmt ".ToCharArray());
-				w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-				w.Write("data".ToCharArray()); w.Write(48000); w.Write(new byte[48000]);
-			}
-		}
+			BraviRixTests.WriteBundle(("vo/game_stories/book2/stories_b2_01.wav", 6f));
 		typeof(GameStart).GetMethod("Start", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
 		BraviRix.instance.StartCoroutine(BraviRix.instance.DownloadAssetBundle());
 		Frames(0.2f);
@@ -259,16 +248,10 @@ public class StoryPageToyTests : EngineTest
 	// The audio manager reads a bundle of the sound clips, a second each, as the title loads it.
 	static void Sounds(params string[] clips)
 	{
-		string bundle = Path.Combine(Application.dataPath, "StreamingAssets", "audio.bundle");
-		Directory.CreateDirectory(Path.GetDirectoryName(bundle));
-		File.Delete(bundle);
-		using (ZipArchive zip = ZipFile.Open(bundle, ZipArchiveMode.Create))
-			foreach (string clip in clips)
-				using (Stream s = zip.CreateEntry("sfx/" + clip + ".wav").Open())
-					s.Write(BraviRixTests.Wav(1f));
+		BraviRixTests.WriteBundle(clips.Select(clip => ("sfx/" + clip + ".wav", 1f)).ToArray());
 		BraviRix.instance.StartCoroutine(BraviRix.instance.DownloadAssetBundle());
 		Frames(0.1f);
-		File.Delete(bundle);
+		File.Delete(BraviRixTests.bundlePath);
 	}
 
 	static int Playing(string clip)
