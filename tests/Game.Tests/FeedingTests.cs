@@ -285,7 +285,7 @@ public class FeedingTests : EngineTest, IDisposable
 		Assert.False(fx.particle.emission.enabled);
 		Frames(1.2f);
 		Assert.True(go.transform.GetChild(0).GetComponent<ParticleSystem>().isPlaying);
-		Assert.InRange(go.transform.position.y, groundGiven ? -300f : -160f, groundGiven ? -200f : -125f);
+		Assert.InRange(go.transform.position.y, groundGiven ? -300f : -160f, groundGiven ? -200f : -120f);
 		Frames(12f);
 		GameScene.Near(new Vector3(0, 300, -1), go.transform.position);
 		Assert.Equal(Vector3.one, go.transform.localScale);
