@@ -160,7 +160,7 @@ public class AuroraPaint : MonoBehaviour
     void SetCanvasScale ()
     {
         Vector2 worldSize = ZB_Utilities.WorldSize();
-        float paintRatio = (float)paintTexture.width/(float)paintTexture.height;
+        float paintRatio = (float)paintTexture.width/paintTexture.height;
         // Maps canvas-local world units into the 128-unit space the paint camera draws, corrected
         // for texture aspect ratio.
         canvasScale = new Vector2(128/canvasSize.x*paintRatio, 128/canvasSize.z);
@@ -192,7 +192,7 @@ public class AuroraPaint : MonoBehaviour
         brushSampleList = new List<GameObject>();
         for (int i=0; i < maxSamples; i++)
         {
-            GameObject brushSample = Instantiate(paintBrush) as GameObject;
+            GameObject brushSample = Instantiate(paintBrush);
             brushSample.transform.parent = brushSamples.transform;
             brushSampleList.Add(brushSample);
         }
@@ -200,7 +200,7 @@ public class AuroraPaint : MonoBehaviour
         // The tutorial brush is created once and survives rebuilds.
         if (!tutorialBrush)
         {
-            tutorialBrush = Instantiate(paintBrush) as GameObject;
+            tutorialBrush = Instantiate(paintBrush);
             tutorialBrush.name = "TutorialBrush";
             tutorialBrush.layer = LayerMask.NameToLayer("Default");
         }
@@ -208,9 +208,9 @@ public class AuroraPaint : MonoBehaviour
         if (auroraMask)
             auroraMask.transform.SetParent(paintBrush.transform);
 
-        foreach (GameObject obj in brushSampleList)
+        foreach (GameObject brushSample in brushSampleList)
         {
-            obj.transform.localScale = paintBrush.transform.localScale;
+            brushSample.transform.localScale = paintBrush.transform.localScale;
         }
     }
 
@@ -278,8 +278,8 @@ public class AuroraPaint : MonoBehaviour
         print("source dimensions: " + sourceWidth + " x " + sourceHeight);
         print("paint dimensions: " + instance.paintTexture.width + " x " + instance.paintTexture.height);
 
-        int width = (int)((float)sourceWidth/((float)2048/instance.paintTexture.width));
-        int height = (int)((float)sourceHeight/((float)1536/instance.paintTexture.height));
+        int width = (int)(sourceWidth/((float)2048/instance.paintTexture.width));
+        int height = (int)(sourceHeight/((float)1536/instance.paintTexture.height));
         print("READ: " + width + " x " + height);
 
         // The previous read is destroyed first so repeated checks don't build up textures.
@@ -346,12 +346,12 @@ public class AuroraPaint : MonoBehaviour
 
         if (checkBase)
         {
-            sourceRatio = (float)pixelCount/(float)totalCount;
+            sourceRatio = (float)pixelCount/totalCount;
         }
         else
         {
             float prevFill = percentFilled;
-            float fillRatio = (float)pixelCount/(float)totalCount;
+            float fillRatio = (float)pixelCount/totalCount;
             // Relative to the source: source 40% opaque and 32% painted gives 0.8, which ends the
             // round.
             percentFilled = fillRatio/sourceRatio;
@@ -389,7 +389,7 @@ public class AuroraPaint : MonoBehaviour
     public static void SetupAuroraMask (Texture2D texture)
     {
         instance.auroraMask.transform.SetParent(instance.paintBrush.transform);
-        instance.auroraMask.gameObject.GetComponent<Renderer>().sharedMaterial.SetTexture("_AlphaTex",texture as Texture2D);
+        instance.auroraMask.gameObject.GetComponent<Renderer>().sharedMaterial.SetTexture("_AlphaTex",texture);
         // Scaled to the texture's pixel size so the mask matches the image one to one.
         instance.auroraMask.gameObject.transform.localScale = new Vector3(texture.width,texture.height,1);
     }

@@ -72,8 +72,7 @@ public class BerryDrop : MonoBehaviour
         {
             // grabOffset keeps the grab point under the finger instead of snapping the berry's
             // centre to it.
-            var mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition) + grabOffset;
-            transform.position = mousePos;
+            transform.position = Camera.main.ScreenToWorldPoint(Input.mousePosition) + grabOffset;
         }
     }
 
@@ -156,9 +155,9 @@ public class BerryDrop : MonoBehaviour
     {
         yield return StartCoroutine(CheckPosition());
 
-        Tween scaleTween = transform.DOScale(transform.localScale * scaleDownRatio, 0.8f);
+        Tween tween = transform.DOScale(transform.localScale * scaleDownRatio, 0.8f);
         transform.DOMove(targetPos, 1);
-        yield return scaleTween.WaitForCompletion();
+        yield return tween.WaitForCompletion();
         // z 84 pushes the landed berry behind the scene before the splat plays.
         transform.position = new Vector3(transform.position.x, transform.position.y, 84);
         berrySplatParticle.transform.localScale = Vector3.one * 15f;
@@ -173,8 +172,8 @@ public class BerryDrop : MonoBehaviour
 
         // Relative hop of up to 7 sideways and between -7 and 22 upward; Random.Range with ints
         // excludes the upper bound.
-        scaleTween = transform.DOLocalMove(new Vector3(Random.Range(-7, 7), Random.Range(-7, 22), 84), 0.3f).SetRelative().SetEase(Ease.InOutQuad);
-        yield return scaleTween.WaitForCompletion();
+        tween = transform.DOLocalMove(new Vector3(Random.Range(-7, 7), Random.Range(-7, 22), 84), 0.3f).SetRelative().SetEase(Ease.InOutQuad);
+        yield return tween.WaitForCompletion();
 
         transform.DOScale(transform.localScale * 0.9f, 0.12f);
 
@@ -200,8 +199,8 @@ public class BerryDrop : MonoBehaviour
         yield return new WaitForSeconds(2);
         GetComponent<tk2dSprite>().color = Color.white;
 
-        scaleTween = transform.DOScale(startScale, 1);
-        yield return scaleTween.WaitForCompletion();
+        tween = transform.DOScale(startScale, 1);
+        yield return tween.WaitForCompletion();
         transform.position = new Vector3(transform.position.x, transform.position.y, -1);
         isMoveable = true;
 

@@ -129,8 +129,8 @@ public class ConnectDot : MonoBehaviour
 
     public void Hide ()
     {
-        float delay = 1;
+        float duration = 1;
         tk2dSprite dotSprite = GetComponent<tk2dSprite>();
-        dotSprite.DOFade(0,delay);
+        dotSprite.DOFade(0,duration);
     }
 }

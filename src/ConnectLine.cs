@@ -41,16 +41,16 @@ public class ConnectLine : MonoBehaviour
 
         // Extends the line 128 units past the dot distance, presumably to cover the sliced
         // sprite's end caps.
-        float d = Vector3.Distance(startPos, endPos) + 128;
+        float length = Vector3.Distance(startPos, endPos) + 128;
         float angle = ZB_Utilities.AngleFromPoints(startPos, endPos);
 
-        sprite.dimensions = new Vector2(d, sprite.dimensions.y);
+        sprite.dimensions = new Vector2(length, sprite.dimensions.y);
         transform.rotation = Quaternion.Euler(0, 0, (angle + 180));
     }
 
     public void Hide ()
     {
-        float delay = 1;
-        sprite.DOFade(0,delay);
+        float duration = 1;
+        sprite.DOFade(0,duration);
     }
 }

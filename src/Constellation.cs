@@ -249,14 +249,12 @@ public class Constellation : MonoBehaviour
             (worldSize.y / 10) * scaleMod);
 
         float textureRatio =
-            (float)bloomTexture.width / (float)bloomTexture.height;
+            (float)bloomTexture.width / bloomTexture.height;
         
-        Vector3 s = new Vector3(
+        bloomObject.transform.localScale = new Vector3(
             bloomScale.x * textureRatio,
             1f,
             bloomScale.z);
-        
-        bloomObject.transform.localScale = s;
     }
 
     void ClearBloom()
@@ -298,9 +296,9 @@ public class Constellation : MonoBehaviour
 
         // The image ships as a TextAsset of raw PNG bytes; the 1x1 texture is only a placeholder
         // that LoadImage resizes to the decoded image.
-        var bytes = Resources.Load<TextAsset>(fileRef);
+        var pngAsset = Resources.Load<TextAsset>(fileRef);
 
-        if (!bytes)
+        if (!pngAsset)
         {
             Debug.LogError("Texture not found/loaded: " + fileRef);
 
@@ -309,7 +307,7 @@ public class Constellation : MonoBehaviour
 
         Texture2D tex = new Texture2D(1, 1, TextureFormat.RGBA32,
             true);
-        tex.LoadImage(bytes.bytes);
+        tex.LoadImage(pngAsset.bytes);
         tex.wrapMode = TextureWrapMode.Clamp;
 
         var spriteFromTexture = GetComponent<tk2dSpriteFromTexture>();
@@ -319,8 +317,8 @@ public class Constellation : MonoBehaviour
 
         // The sprite now holds the decoded texture, so the byte asset is no longer needed and is
         // unloaded.
-        Resources.UnloadAsset(bytes);
-        bytes = null;
+        Resources.UnloadAsset(pngAsset);
+        pngAsset = null;
 
         SetupTexture(imageName, tex);
 
@@ -414,9 +412,7 @@ public class Constellation : MonoBehaviour
 
     public void ShowFillGuide()
     {
-        var p0 = new Vector2(-100, -100);
-        var p1 = new Vector2(100, 100);
-        GuideFinger.SideToSide(p0, p1, false);
+        GuideFinger.SideToSide(new Vector2(-100, -100), new Vector2(100, 100), false);
     }
 
     public void GuideNextDot()
@@ -552,18 +548,17 @@ public class Constellation : MonoBehaviour
         if (show)
         {
 
-            float alpha = 2;
-            // Fades the outline and bloom in from clear over 2 seconds; the variable named alpha
-            // holds a duration.
+            float fadeDuration = 2;
+            // Fades the outline and bloom in from clear over 2 seconds.
             spriteMaterial.color = new Color(1, 1, 1, 0);
             DOTween.To(() => spriteMaterial.color,
-                x => spriteMaterial.color = x, outlineColor, alpha);
+                x => spriteMaterial.color = x, outlineColor, fadeDuration);
 
             Material bloomMaterial =
                 bloomObject.GetComponent<Renderer>().material;
             bloomMaterial.color = new Color(1, 1, 1, 0);
             DOTween.To(() => bloomMaterial.color,
-                x => bloomMaterial.color = x, bloomColor, alpha);
+                x => bloomMaterial.color = x, bloomColor, fadeDuration);
 
             // Moves the dots forward in z, presumably so they draw over the lines while they fade
             // out.

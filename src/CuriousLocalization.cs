@@ -22,14 +22,14 @@ public class CuriousLocalization
   static string Android_GetSystemLanguageShort()
   {
     // Calls the native Android plugin, so this only works on an Android device.
-    AndroidJavaObject aj = new AndroidJavaObject("com.minotia.curiouslocalization.CuriousLocalization");
-    return aj.Call<string>("GetSystemLanguageShort");
+    AndroidJavaObject plugin = new AndroidJavaObject("com.minotia.curiouslocalization.CuriousLocalization");
+    return plugin.Call<string>("GetSystemLanguageShort");
   }
 
   static string Android_GetSystemLanguage()
   {
-    AndroidJavaObject aj = new AndroidJavaObject("com.minotia.curiouslocalization.CuriousLocalization");
-    return aj.Call<string>("GetSystemLanguage");
+    AndroidJavaObject plugin = new AndroidJavaObject("com.minotia.curiouslocalization.CuriousLocalization");
+    return plugin.Call<string>("GetSystemLanguage");
   }
 
   /// <summary>

@@ -40,8 +40,8 @@ public class DaldedorData : System.IComparable<DaldedorData> {
 		
 		// Case-insensitive; any other value or a missing field means the character is allowed on
 		// every platform.
-		string pString = json["platform"].Value.ToLower();
-		switch (pString) {
+		string platformName = json["platform"].Value.ToLower();
+		switch (platformName) {
 			case "android":
 				this.platform = DaldedorPlatform.Android;
 				break;
@@ -60,8 +60,8 @@ public class DaldedorData : System.IComparable<DaldedorData> {
 			return;
 		}
 		
-		TextAsset ta = Resources.Load<TextAsset>("Shared/Data/DaldedorData");
-        jsonData = JSON.Parse(ta.text).AsArray;
+		TextAsset dataFile = Resources.Load<TextAsset>("Shared/Data/DaldedorData");
+        jsonData = JSON.Parse(dataFile.text).AsArray;
     }
 
     public static DaldedorData DataForDaldedor(DaldedorID id)
@@ -255,8 +255,7 @@ public class DaldedorData : System.IComparable<DaldedorData> {
     public static bool AllowedOnThisPlatform(DaldedorID id)
     {
         DaldedorData data = DaldedorData.DataForDaldedor(id);
-        bool result = data.AllowedOnThisPlatform();
-        return result;
+        return data.AllowedOnThisPlatform();
     }
 
 

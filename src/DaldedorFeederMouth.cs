@@ -214,13 +214,13 @@ public class DaldedorFeederMouth : MonoBehaviour {
 
         // Height of the rig's bounds plus 175 above its bottom edge, capped at 500. For example, a
         // size of 300, center 100 and extent 150 gives 300 + 100 - 150 + 175 = 425.
-        float size = bounds.size.y + bounds.center.y - bounds.extents.y + 175;
-        if( size > 500 ) {
-            size = 500;
+        float bubbleY = bounds.size.y + bounds.center.y - bounds.extents.y + 175;
+        if( bubbleY > 500 ) {
+            bubbleY = 500;
         }
 
         this.bubble.transform.localPosition =
-            new Vector3( transform.root.position.x + bubblePositions[posIndex].x, size, 92 );
+            new Vector3( transform.root.position.x + bubblePositions[posIndex].x, bubbleY, 92 );
 
         bubble.transform.SetParent( this.transform );
 

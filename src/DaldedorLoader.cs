@@ -25,41 +25,41 @@ public class DaldedorLoader
         // The prefab must sit under a Resources folder at this path and be named exactly like
         // daldedorData.name.
         string path = "Shared/Prefabs/Daldedor/" + daldedorData.name;
-        GameObject gameObject = Object.Instantiate(Resources.Load<GameObject>(path));
-        gameObject.name = daldedorData.name;
-        DaldedorRig component = gameObject.GetComponent<DaldedorRig>();
-        component.Setup(daldedorData);
-        Vector3 vector = Vector3.one;
+        GameObject rigObject = Object.Instantiate(Resources.Load<GameObject>(path));
+        rigObject.name = daldedorData.name;
+        DaldedorRig rig = rigObject.GetComponent<DaldedorRig>();
+        rig.Setup(daldedorData);
+        Vector3 scale = Vector3.one;
         switch (scene)
         {
             case LoadableScene.Title:
                 // The scene's scale is divided by fateScale, so values are relative to it; e.g.
                 // titleScale 1.5 with fateScale 0.5 gives a uniform scale of 3.
-                vector = Vector3.one * (daldedorData.titleScale / daldedorData.fateScale);
+                scale = Vector3.one * (daldedorData.titleScale / daldedorData.fateScale);
                 break;
             case LoadableScene.Registry:
-                vector = Vector3.one * (daldedorData.registryScale / daldedorData.fateScale);
+                scale = Vector3.one * (daldedorData.registryScale / daldedorData.fateScale);
                 break;
             case LoadableScene.Room_Hub:
             case LoadableScene.Room_Tower:
             case LoadableScene.Room_Lounge:
             case LoadableScene.Room_Playroom:
-                vector = Vector3.one * (daldedorData.roomScale / daldedorData.fateScale);
+                scale = Vector3.one * (daldedorData.roomScale / daldedorData.fateScale);
                 break;
             case LoadableScene.Game_Playground:
-                vector = Vector3.one * (daldedorData.playgroundScale / daldedorData.fateScale);
+                scale = Vector3.one * (daldedorData.playgroundScale / daldedorData.fateScale);
                 break;
             case LoadableScene.Game_Feeding:
-                vector = Vector3.one * (daldedorData.feedingScale / daldedorData.fateScale);
+                scale = Vector3.one * (daldedorData.feedingScale / daldedorData.fateScale);
                 break;
             case LoadableScene.Game_Flashlight:
-                vector = Vector3.one * (daldedorData.flashlightScale / daldedorData.fateScale);
+                scale = Vector3.one * (daldedorData.flashlightScale / daldedorData.fateScale);
                 break;
             case LoadableScene.Game_Tunes:
-                vector = Vector3.one * (daldedorData.tunesScale / daldedorData.fateScale);
+                scale = Vector3.one * (daldedorData.tunesScale / daldedorData.fateScale);
                 break;
             case LoadableScene.Game_Grooming:
-                vector = Vector3.one * (daldedorData.groomingScale / daldedorData.fateScale);
+                scale = Vector3.one * (daldedorData.groomingScale / daldedorData.fateScale);
                 break;
             // Puzzles and Stars keep the unit scale.
             case LoadableScene.Game_Puzzles:
@@ -69,16 +69,16 @@ public class DaldedorLoader
         }
         // A zero or negative ratio, such as an unset scene scale, falls back to unit scale.
         // Checking x alone is enough because all three components are equal.
-        if (vector.x <= 0f)
+        if (scale.x <= 0f)
         {
-            vector = Vector3.one;
+            scale = Vector3.one;
         }
         // The parent is set first so the scale, position and rotation below apply relative to it.
-        gameObject.transform.parent = parent;
-        gameObject.transform.localScale = vector;
-        gameObject.transform.localPosition = Vector3.zero;
-        gameObject.transform.localRotation = Quaternion.identity;
-        gameObject.transform.SetLayer(parent.gameObject.layer, true);
-        return component;
+        rigObject.transform.parent = parent;
+        rigObject.transform.localScale = scale;
+        rigObject.transform.localPosition = Vector3.zero;
+        rigObject.transform.localRotation = Quaternion.identity;
+        rigObject.transform.SetLayer(parent.gameObject.layer, true);
+        return rig;
     }
 }

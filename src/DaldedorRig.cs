@@ -164,7 +164,7 @@ public class DaldedorRig : MonoBehaviour
     void SetupFire()
     {
         string path = "Shared/Prefabs/DaldedorExtras/Fire";
-        fire = (GameObject)Instantiate(Resources.Load<GameObject>(path));
+        fire = Instantiate(Resources.Load<GameObject>(path));
         fire.name = "Fire";
         fire.GetComponent<tk2dSpriteAnimator>().playAutomatically = false;
         fire.GetComponent<tk2dSpriteAnimator>().Stop();
@@ -211,9 +211,7 @@ public class DaldedorRig : MonoBehaviour
         if(hasAnimatedShadow)
         {
             Vector3 shadowSpritePosition = shadowSprite.transform.position;
-            Vector3 shadowPosition = shadow.transform.position;
-
-            shadowSpritePosition.y = shadowPosition.y;
+            shadowSpritePosition.y = shadow.transform.position.y;
             shadowSpritePosition.z = shadow.transform.position.z;
             shadow.transform.position = shadowSpritePosition;
 
@@ -658,33 +656,33 @@ public class DaldedorRig : MonoBehaviour
     {
         if(animator.currentSequence.name == "Idle")
         {
-            int visibleEyes = Random.Range(0, numEyeSets);
+            int blinkingEyeSet = Random.Range(0, numEyeSets);
 
-            for(int eyeCount = 0; eyeCount < numEyeSets; eyeCount++)
+            for(int eyeSet = 0; eyeSet < numEyeSets; eyeSet++)
             {
-                string appendToEyeName = eyeCount != 0 ? " " + eyeCount : string.Empty;
-                animator.SetLayerVisibility("Eye Near"     + appendToEyeName, visibleEyes != eyeCount);
-                animator.SetLayerVisibility("Eye Far"      + appendToEyeName, visibleEyes != eyeCount);
-                animator.SetLayerVisibility("Blink Near"   + appendToEyeName, visibleEyes == eyeCount);
-                animator.SetLayerVisibility("Blink Far"    + appendToEyeName, visibleEyes == eyeCount);
+                string appendToEyeName = eyeSet != 0 ? " " + eyeSet : string.Empty;
+                animator.SetLayerVisibility("Eye Near"     + appendToEyeName, blinkingEyeSet != eyeSet);
+                animator.SetLayerVisibility("Eye Far"      + appendToEyeName, blinkingEyeSet != eyeSet);
+                animator.SetLayerVisibility("Blink Near"   + appendToEyeName, blinkingEyeSet == eyeSet);
+                animator.SetLayerVisibility("Blink Far"    + appendToEyeName, blinkingEyeSet == eyeSet);
 
                 // Mirrored eye layers may only show when facing right and unmirrored ones only
                 // when facing left, so the blink keeps the side set by SetDirection.
                 bool mirrored = facingDirection == DaldedorDirection.Right;
                 foreach(string layerName in mirroredLayerNames)
                 {
-                    if(layerName.Contains("Eye Near" + appendToEyeName)) animator.SetLayerVisibility(layerName, mirrored && (visibleEyes != eyeCount));
-                    if(layerName.Contains("Eye Far"  + appendToEyeName)) animator.SetLayerVisibility(layerName, mirrored && (visibleEyes != eyeCount));
-                    if(layerName.Contains("Blink Near"   + appendToEyeName)) animator.SetLayerVisibility(layerName, mirrored && (visibleEyes == eyeCount));
-                    if(layerName.Contains("Blink Far"    + appendToEyeName)) animator.SetLayerVisibility(layerName, mirrored && (visibleEyes == eyeCount));
+                    if(layerName.Contains("Eye Near" + appendToEyeName)) animator.SetLayerVisibility(layerName, mirrored && (blinkingEyeSet != eyeSet));
+                    if(layerName.Contains("Eye Far"  + appendToEyeName)) animator.SetLayerVisibility(layerName, mirrored && (blinkingEyeSet != eyeSet));
+                    if(layerName.Contains("Blink Near"   + appendToEyeName)) animator.SetLayerVisibility(layerName, mirrored && (blinkingEyeSet == eyeSet));
+                    if(layerName.Contains("Blink Far"    + appendToEyeName)) animator.SetLayerVisibility(layerName, mirrored && (blinkingEyeSet == eyeSet));
                 }
 
                 foreach(string layerName in unmirroredLayerNames)
                 {
-                    if(layerName.Contains("Eye Near" + appendToEyeName)) animator.SetLayerVisibility(layerName, !mirrored && (visibleEyes != eyeCount));
-                    if(layerName.Contains("Eye Far"  + appendToEyeName)) animator.SetLayerVisibility(layerName, !mirrored && (visibleEyes != eyeCount));
-                    if(layerName.Contains("Blink Near"   + appendToEyeName)) animator.SetLayerVisibility(layerName, !mirrored && (visibleEyes == eyeCount));
-                    if(layerName.Contains("Blink Far"    + appendToEyeName)) animator.SetLayerVisibility(layerName, !mirrored && (visibleEyes == eyeCount));
+                    if(layerName.Contains("Eye Near" + appendToEyeName)) animator.SetLayerVisibility(layerName, !mirrored && (blinkingEyeSet != eyeSet));
+                    if(layerName.Contains("Eye Far"  + appendToEyeName)) animator.SetLayerVisibility(layerName, !mirrored && (blinkingEyeSet != eyeSet));
+                    if(layerName.Contains("Blink Near"   + appendToEyeName)) animator.SetLayerVisibility(layerName, !mirrored && (blinkingEyeSet == eyeSet));
+                    if(layerName.Contains("Blink Far"    + appendToEyeName)) animator.SetLayerVisibility(layerName, !mirrored && (blinkingEyeSet == eyeSet));
                 }
             }
         }else Open();
@@ -696,9 +694,9 @@ public class DaldedorRig : MonoBehaviour
     /// </summary>
     void Open()
     {
-        for(int eyeCount = 0; eyeCount < numEyeSets; eyeCount++)
+        for(int eyeSet = 0; eyeSet < numEyeSets; eyeSet++)
         {
-            string appendToEyeName = eyeCount != 0 ? " " + eyeCount : string.Empty;
+            string appendToEyeName = eyeSet != 0 ? " " + eyeSet : string.Empty;
             animator.SetLayerVisibility("Eye Near"     + appendToEyeName, true);
             animator.SetLayerVisibility("Eye Far"      + appendToEyeName, true);
             animator.SetLayerVisibility("Blink Near"   + appendToEyeName, false);

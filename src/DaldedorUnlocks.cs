@@ -30,13 +30,13 @@ public class DaldedorUnlocks
         daldedorToHatch = new Randomizer();
         RepopulateDaldedorToHatch();
 
-        var array = Enum.GetValues(typeof(DaldedorID));
+        var ids = Enum.GetValues(typeof(DaldedorID));
 
         if (unlockedDaldedor == null)
         {
             unlockedDaldedor = new List<DaldedorID>();
 
-            for (var i = 0; i < array.Length; i++)
+            for (var i = 0; i < ids.Length; i++)
             {
                 // Casting the index assumes the IDs are 0..N-1.
                 var id = (DaldedorID)i;
@@ -45,7 +45,7 @@ public class DaldedorUnlocks
                     continue;
                 }
 
-                var key = KeyForDaldedor((DaldedorID)i);
+                var key = KeyForDaldedor(id);
                 var isUnlocked = PlayerPrefs.GetInt(key, 0) == 1;
                 if (isUnlocked)
                 {
@@ -62,7 +62,7 @@ public class DaldedorUnlocks
             RepopulateDaldedorToHatch();
         }
 
-        for (var i = 0; i < array.Length; i++)
+        for (var i = 0; i < ids.Length; i++)
         {
             var id = (DaldedorID)i;
             var data = DaldedorData.DataForDaldedor(id);
@@ -70,7 +70,7 @@ public class DaldedorUnlocks
             {
                 // Start-unlocked creatures get saved as unlocked and are never in the hatch pool
                 // after setup.
-                UnlockDaldedor((DaldedorID)i);
+                UnlockDaldedor(id);
                 daldedorToHatch.RemoveObject(id);
             }
         }
@@ -78,9 +78,9 @@ public class DaldedorUnlocks
 
     private static void RepopulateDaldedorToHatch()
     {
-        var array = Enum.GetValues(typeof(DaldedorID));
+        var ids = Enum.GetValues(typeof(DaldedorID));
 
-        for (var i = 0; i < array.Length; i++)
+        for (var i = 0; i < ids.Length; i++)
         {
             var id = (DaldedorID)i;
             var data = DaldedorData.DataForDaldedor(id);
@@ -145,9 +145,9 @@ public class DaldedorUnlocks
 
     public static bool IsAllDaldedorUnlocked()
     {
-        var array = Enum.GetValues(typeof(DaldedorID));
+        var ids = Enum.GetValues(typeof(DaldedorID));
 
-        for (var i = 0; i < array.Length; i++)
+        for (var i = 0; i < ids.Length; i++)
         {
             var id = (DaldedorID)i;
             if (!DaldedorData.AllowedOnThisPlatform(id))
@@ -155,7 +155,7 @@ public class DaldedorUnlocks
                 continue;
             }
 
-            bool isUnlocked = IsDaldedorUnlocked((DaldedorID)i);
+            bool isUnlocked = IsDaldedorUnlocked(id);
             if (!isUnlocked)
             {
                 return false;

@@ -42,17 +42,17 @@ public class Daldedor_Flashlight : SortedSprite {
 	public void Load(DaldedorID theId)
 	{	
 
-		DaldedorData encounterData = DaldedorData.DataForDaldedor(theId);
+		DaldedorData daldedorData = DaldedorData.DataForDaldedor(theId);
 		id = theId;
 
 		// Load Daldedor Prefab into Parent Transform
-		rig = DaldedorLoader.Instance.LoadDaldedorRigIntoParent((DaldedorData)encounterData, this.transform, LoadableScene.Game_Flashlight);
+		rig = DaldedorLoader.Instance.LoadDaldedorRigIntoParent(daldedorData, this.transform, LoadableScene.Game_Flashlight);
 
 		// Tinting to black keeps the creature a silhouette until Found tweens the tint to white.
 		rig.animator.tint			= true;
 		rig.animator.tintColor 		= Color.black;
 
-		size = encounterData.size;
+		size = daldedorData.size;
 
 		if (flipHorizontal)
 			rig.SetDirection (DaldedorDirection.Right);
@@ -78,8 +78,7 @@ public class Daldedor_Flashlight : SortedSprite {
 
 	public Vector3 GetCenter() {
 		
-		Vector3 position	= this.transform.position - centerOffset;
-		return position;
+		return this.transform.position - centerOffset;
 	}
 
 	public void Found() {
@@ -103,7 +102,7 @@ public class Daldedor_Flashlight : SortedSprite {
 	}
 
 	public void AddToTray(GameObject tray, tk2dSpriteCollectionData spriteData, string theName) {
-		GameObject trayDaldedor			= Instantiate(FlashlightGame.instance.trayDaldedorPrefab) as GameObject;
+		GameObject trayDaldedor			= Instantiate(FlashlightGame.instance.trayDaldedorPrefab);
 		traySprite						= trayDaldedor.GetComponent<tk2dSprite>();
 
 		int childCount					= tray.transform.childCount;

@@ -116,11 +116,10 @@ public class Daldedor_Grooming : MonoBehaviour
 	}
 
 	public void Load() {
-		string tryID = id.ToString();
 		// DaldedorID_Grooming must use the same member names as DaldedorID; Enum.Parse throws on a
 		// name with no match.
-		DaldedorID pid = (DaldedorID)System.Enum.Parse(typeof(DaldedorID), tryID);
-		rig = DaldedorLoader.Instance.LoadDaldedorRigIntoParent(DaldedorData.DataForDaldedor(pid), transform, LoadableScene.Game_Grooming);
+		DaldedorID daldedorId = (DaldedorID)System.Enum.Parse(typeof(DaldedorID), id.ToString());
+		rig = DaldedorLoader.Instance.LoadDaldedorRigIntoParent(DaldedorData.DataForDaldedor(daldedorId), transform, LoadableScene.Game_Grooming);
 		// Remembered so StopJumping can snap the rig back after JumpDown has moved it.
 		startPosition = rig.animator.transform.localPosition;
 		JumpIn();
@@ -206,12 +205,12 @@ public class Daldedor_Grooming : MonoBehaviour
 				subContainer.transform.SetParent(effectContainer.transform);
 
 				if (GroomingGame.stage == GroomingToolID.sponge) {
-					newEffect = Instantiate(GroomingGame.instance.mudPrefab) as GroomingEffect;
+					newEffect = Instantiate(GroomingGame.instance.mudPrefab);
 				}
 				else if (GroomingGame.stage == GroomingToolID.sprayer) {
 					// The sprayer stage reuses the mud prefab and changes its id to bubble, so the
 					// switch below turns it into bubbles.
-					newEffect = Instantiate(GroomingGame.instance.mudPrefab) as GroomingEffect;
+					newEffect = Instantiate(GroomingGame.instance.mudPrefab);
 					newEffect.id = EffectID.bubble;
 
 				}
@@ -222,7 +221,7 @@ public class Daldedor_Grooming : MonoBehaviour
 					continue;
 				}
 				else if (GroomingGame.stage == GroomingToolID.brush) {
-					newEffect = Instantiate(GroomingGame.instance.lintPrefab) as GroomingEffect;
+					newEffect = Instantiate(GroomingGame.instance.lintPrefab);
 				}
 
 				tk2dSprite sprite = null;
@@ -294,7 +293,7 @@ public class Daldedor_Grooming : MonoBehaviour
 
 
 	public void SetupShowerDrip(GameObject subContainer, FateSprite fateSprite) { 
-		GroomingEffect newEffect = Instantiate(GroomingGame.instance.showerDripPrefab) as GroomingEffect;
+		GroomingEffect newEffect = Instantiate(GroomingGame.instance.showerDripPrefab);
 		newEffect.id = EffectID.showerDrip;
 
 
