@@ -925,9 +925,9 @@ public class EggProgressIndicator : MonoBehaviour
 	private void SetupProgressParticles()
 	{
 		// setup container object
-		GameObject gameObject = new GameObject();
-		gameObject.name = "ProgressParticlesHolder";
-		progressParticlesHolder = gameObject.transform;
+		GameObject holderObject = new GameObject();
+		holderObject.name = "ProgressParticlesHolder";
+		progressParticlesHolder = holderObject.transform;
 		progressParticlesHolder.parent = transform;
 		progressParticlesHolder.localPosition = Vector3.zero;
 		progressParticlesHolder.localScale = Vector3.one;
@@ -943,7 +943,7 @@ public class EggProgressIndicator : MonoBehaviour
 			// prefabProgressParticles needs at least two entries.
 			int particleIndex = (i % 3 == 0) ? 0 : 1;
 			
-			GameObject particleObject = (GameObject)Instantiate(prefabProgressParticles[particleIndex]);
+			GameObject particleObject = Instantiate(prefabProgressParticles[particleIndex]);
 			particleObject.name = prefabProgressParticles[particleIndex].name;
 			particleObject.transform.parent = progressParticlesHolder;
 			particleObject.transform.localPosition = Vector3.zero;

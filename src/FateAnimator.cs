@@ -426,7 +426,7 @@ public class FateAnimator: MonoBehaviour
                             // Snaps the time down to the start of the current frame. For example,
                             // at 24 fps a time of 0.1 s becomes 0.0833 s, so tweens step once per
                             // frame instead of moving smoothly.
-                            currentTime = _currentSequenceTime - (_currentSequenceTime % (1 / currentSequence.fps));
+                            currentTime = _currentSequenceTime - (_currentSequenceTime % frameDuration);
                         }
                         // This is the 0 to 1 progress through the segment between A and B, and it
                         // is the input to the easing curve.
@@ -521,12 +521,12 @@ public class FateAnimator: MonoBehaviour
     /// </summary>
     private Matrix4x4 MatrixFromProps(float scaleX, float scaleY, float skewX, float skewY)
     {
-        float a11 = Mathf.Cos((skewX + 90) * Mathf.Deg2Rad);
+        float a12 = Mathf.Cos((skewX + 90) * Mathf.Deg2Rad);
         float a21 = Mathf.Sin(skewY * Mathf.Deg2Rad);
         float a22 = Mathf.Sin((skewX + 90) * Mathf.Deg2Rad);
-        float a12 = Mathf.Cos(skewY * Mathf.Deg2Rad);
+        float a11 = Mathf.Cos(skewY * Mathf.Deg2Rad);
         Matrix4x4 matrixA = Matrix4x4.identity;
-        matrixA.SetRow(0, new Vector4(a12, a11, 0, 0));
+        matrixA.SetRow(0, new Vector4(a11, a12, 0, 0));
         matrixA.SetRow(1, new Vector4(a21, a22, 0, 0));
 
         Matrix4x4 matrixB = Matrix4x4.identity;
@@ -955,7 +955,7 @@ public class FateAnimator: MonoBehaviour
             FateLibraryItemData libraryItemData = new FateLibraryItemData();
 
             libraryItemData.id = libraryItemNode["id"].AsInt;
-            libraryItemData.name = (string)libraryItemNode["name"];
+            libraryItemData.name = libraryItemNode["name"];
             libraryItemData.frames = libraryItemNode["frames"].AsInt;
             libraryItemData.offset = new Vector2(libraryItemNode["offsetX"].AsFloat, libraryItemNode["offsetY"].AsFloat);
 
@@ -989,7 +989,7 @@ public class FateAnimator: MonoBehaviour
         JSONNode layersNode = sequenceNode["layers"];
         int layerCount = layersNode.Count;
         FateSequenceData sequence = new FateSequenceData();
-        sequence.name = (string)sequenceNode["name"];
+        sequence.name = sequenceNode["name"];
         sequence.fps = sequenceNode["fps"].AsFloat;
         sequence.frames = sequenceNode["frames"].AsInt;
         sequence.layers = new FateLayerData[layerCount];
@@ -1018,7 +1018,7 @@ public class FateAnimator: MonoBehaviour
     {
         FateTriggerData triggerData = new FateTriggerData()
         {
-            name = (string)triggerNode["name"],
+            name = triggerNode["name"],
             frameIndex = triggerNode["frame"].AsInt
         };
         return triggerData;
@@ -1029,7 +1029,7 @@ public class FateAnimator: MonoBehaviour
         JSONNode framesNode = layerNode["frames"];
         int frameCount = framesNode.Count;
         FateLayerData layer = new FateLayerData();
-        layer.name = (string)layerNode["name"];
+        layer.name = layerNode["name"];
         layer.frames = new FateFrameData[frameCount];
         for (int x = 0; x < frameCount; x++)
         {
@@ -1087,7 +1087,7 @@ public class FateAnimator: MonoBehaviour
         };
 
         // An unrecognised loop string keeps the default value of frame.loop.
-        string loopType = (string)frameNode["loop"];
+        string loopType = frameNode["loop"];
         if (loopType == "single") { frame.loop = FateFrameLoopType.SingleFrame; }
         if (loopType == "once") { frame.loop = FateFrameLoopType.PlayOnce; }
         if (loopType == "loop") { frame.loop = FateFrameLoopType.Loop; }
@@ -1119,7 +1119,7 @@ public class FateAnimator: MonoBehaviour
         frame.tint = (frameNode["tintColor"] != null);
         if (frame.tint)
         {
-            frame.tintColor = FateUtils.HexToColor((string)frameNode["tintColor"]);
+            frame.tintColor = FateUtils.HexToColor(frameNode["tintColor"]);
             frame.tintPercent = frameNode["tintPercent"].AsFloat;
         }
         else

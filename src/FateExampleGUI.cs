@@ -42,7 +42,7 @@ public class FateExampleGUI : MonoBehaviour {
         }
       }
     }
-    fateAnimators = (FateAnimator[]) GameObject.FindObjectsOfType<FateAnimator>();
+    fateAnimators = GameObject.FindObjectsOfType<FateAnimator>();
     // Sorts by world x so that the GUI columns follow the on-screen order from left to right.
     System.Array.Sort(fateAnimators, new FateExampleGUISorter());
     foreach (FateAnimator animator in fateAnimators) {
@@ -56,8 +56,7 @@ public class FateExampleGUI : MonoBehaviour {
   void OnGUI () {
     // The layout is authored for a height of 768; for example, a height of 1536 gives scale 2.
     float scale = Screen.height / 768f;
-    Matrix4x4 m4x4 = Matrix4x4.Scale(new Vector3(scale, scale, scale));
-    GUI.matrix = m4x4;
+    GUI.matrix = Matrix4x4.Scale(new Vector3(scale, scale, scale));
     GUILayout.BeginArea(new Rect(814, 738, 200, 50));
     GUILayout.BeginHorizontal();
     if (GUILayout.Button("<< Prev")) {
@@ -142,8 +141,7 @@ public class FateExampleGUISorter : IComparer {
 	int IComparer.Compare(object x, object y ) {
     FateAnimator a = (FateAnimator) x;
     FateAnimator b = (FateAnimator) y;
-    Vector3 pos = a.transform.position;
     // Only x is compared, so animators with equal x have no fixed order.
-    return pos.x.CompareTo(b.transform.position.x);
+    return a.transform.position.x.CompareTo(b.transform.position.x);
 	}
 }

@@ -249,8 +249,7 @@ public class FateSprite : tk2dSprite  {
   public float GetRotation() {
     // For example, with mC = 0 and mD = 1, atan2 gives 90 degrees, so the rotation is 0.
     float r = (180f / Mathf.PI) * Mathf.Atan2(_mD, _mC) - 90;
-    float b = -r;
-    return b;
+    return -r;
   }
   #endregion
 }

@@ -256,15 +256,11 @@ public class FeedGameController : MonoBehaviour
         }
     }
 
-    float FindMouthPos(int daldedorIndex)
+    float MouthDistanceFromRoot(int daldedorIndex)
     {
-        float distanceFromY = 0;
-
         // This is the distance from the mouth to the character root, which offsets the rise so
         // each mouth ends at about the same height.
-        distanceFromY = Vector3.Distance(daldedorMouths[daldedorIndex].transform.position, daldedor[daldedorIndex].transform.position);
-
-        return distanceFromY;
+        return Vector3.Distance(daldedorMouths[daldedorIndex].transform.position, daldedor[daldedorIndex].transform.position);
     }
 
     IEnumerator MoveStoolsUp()
@@ -274,13 +270,13 @@ public class FeedGameController : MonoBehaviour
         // A zero-length tween so that tween is never null if the stool list is empty.
         Tween tween = transform.DOMove(Vector3.zero, 0);
 
-        tween = stools[0].transform.DOLocalMoveY(1375 - FindMouthPos(0), 1.1f).SetRelative().SetEase(Ease.OutQuint);
+        tween = stools[0].transform.DOLocalMoveY(1375 - MouthDistanceFromRoot(0), 1.1f).SetRelative().SetEase(Ease.OutQuint);
         yield return new WaitForSeconds(0.005f);
         // Durations of 1.1, 1.0 and 0.9 seconds make all three stools finish together even though
         // they start in a staggered order.
-        tween = stools[2].transform.DOLocalMoveY(1375 - FindMouthPos(2), 1f).SetRelative().SetEase(Ease.OutQuint);
+        tween = stools[2].transform.DOLocalMoveY(1375 - MouthDistanceFromRoot(2), 1f).SetRelative().SetEase(Ease.OutQuint);
         yield return new WaitForSeconds(0.005f);
-        tween = stools[1].transform.DOLocalMoveY(1375 - FindMouthPos(1), 0.9f).SetRelative().SetEase(Ease.OutQuint);
+        tween = stools[1].transform.DOLocalMoveY(1375 - MouthDistanceFromRoot(1), 0.9f).SetRelative().SetEase(Ease.OutQuint);
 
         // Only waits on the last tween started; stool 1 has the shortest duration, so the others
         // finish at about the same time.
@@ -298,7 +294,7 @@ public class FeedGameController : MonoBehaviour
         {
             // Exactly undoes the rise, as long as the mouth offset hasn't changed since the stools
             // went up.
-            tween = stools[i].transform.DOLocalMoveY(-1375 + FindMouthPos(i), 1f).SetRelative().SetEase(Ease.InQuint);
+            tween = stools[i].transform.DOLocalMoveY(-1375 + MouthDistanceFromRoot(i), 1f).SetRelative().SetEase(Ease.InQuint);
         }
 
         yield return tween.WaitForCompletion();
@@ -337,7 +333,7 @@ public class FeedGameController : MonoBehaviour
         currentEatenCount++;
         // Progress is the count eaten over everything needed; for example, at level 2, three eaten
         // gives 3 / (2 * 3) = 0.5.
-        float progress = ((float)currentEatenCount / ((float)(currentFeedingLevel * 3)));
+        float progress = ((float)currentEatenCount / (currentFeedingLevel * 3));
         EventController.Instance.RoundProgress(progress, pos);
     }
 

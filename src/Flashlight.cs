@@ -93,10 +93,10 @@ public class Flashlight : MonoBehaviour {
             bool showingLight = false;
 
             //check proximity
-            foreach( Daldedor_Flashlight p in FlashlightGame.instance.daldedorArray ) {
-                if( !p.found && p.rig != null) {
-                    Vector3 center = p.GetCenter();
-                    if( Vector2.Distance( ( Vector2 ) center, ( Vector2 ) transform.position ) 
+            foreach( Daldedor_Flashlight daldedor in FlashlightGame.instance.daldedorArray ) {
+                if( !daldedor.found && daldedor.rig != null) {
+                    Vector3 center = daldedor.GetCenter();
+                    if( Vector2.Distance( center, transform.position ) 
                         < 300f ) {
                         showingLight = true;
                         foundDelay += Time.deltaTime;
@@ -104,16 +104,16 @@ public class Flashlight : MonoBehaviour {
                         // it resets when it leaves, so a find needs about one second of continuous
                         // hover.
                         if( foundDelay > 1 ) {
-                            p.Found();
+                            daldedor.Found();
 
-                            ShowRayBurst( p );
+                            ShowRayBurst( daldedor );
                             transform.DOMove( new Vector3( center.x, 
                                 center.y, transform.position.z ), 0.25f );
 
                             // Locked until HideRayBurst, which stops movement and turning off
                             // during the reveal.
                             locked = true;
-                            currDaldedor = p;
+                            currDaldedor = daldedor;
                             foundCount++;
                             currDaldedor.foundIndex = foundCount;
                             foundDelay = 0;
@@ -143,7 +143,7 @@ public class Flashlight : MonoBehaviour {
                                 + FlashlightGame.voIndex, 
                                 BraviRixVO.Game_Flashlight, 1f );
 
-                            FlashlightGame.voDaldedorList.Add( p.name );
+                            FlashlightGame.voDaldedorList.Add( daldedor.name );
 
                         }
                         // Only the first nearby unfound creature is checked each frame.

@@ -266,7 +266,7 @@ public class FlashlightGame : MonoBehaviour {
 		GameObject template = roundGroupList[Random.Range(0, roundGroupList.Count)];
 		roundGroupList.Remove(template);
 
-		daldedorGroup = (GameObject)Instantiate(template);
+		daldedorGroup = Instantiate(template);
 		{
 
 			Daldedor_Flashlight pkmnFlash;
@@ -624,9 +624,9 @@ public class FlashlightGame : MonoBehaviour {
 				{
 					// Name lines are played in queue order after each of these prompts; an empty
 					// queue throws here.
-					string name = voDaldedorList[0];
-					voDaldedorList.Remove(name);
-					BraviRix.instance.PlayVO("names_" + name.ToLower(), BraviRixVO.Registry);
+					string daldedorName = voDaldedorList[0];
+					voDaldedorList.Remove(daldedorName);
+					BraviRix.instance.PlayVO("names_" + daldedorName.ToLower(), BraviRixVO.Registry);
 				}
 				break;
 				

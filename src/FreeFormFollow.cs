@@ -48,14 +48,14 @@ public class FreeFormFollow : MonoBehaviour
         BraviRix.instance.StopSoundLooping(sfxFile, sfxLocation);
     }
 
-    private void InitializeObjectFollow(int ignoreDaldedor)
+    private void InitializeObjectFollow(int grabbedIndex)
     {
         // String StopCoroutine stops all MoveObject runs started by name, so only the newest
         // targets stay active.
         StopCoroutine("MoveObject");
         for (int x = 0; x < objs.Length; x++)
         {
-            if (x != ignoreDaldedor)
+            if (x != grabbedIndex)
             {
                 StartCoroutine("MoveObject", x);
             }
@@ -93,10 +93,10 @@ public class FreeFormFollow : MonoBehaviour
         }
         // Each follower gets its own random speed between a quarter of speed and speed, so the
         // group spreads out.
-        float tempSpeed = Random.Range(speed / 4, speed);
+        float followSpeed = Random.Range(speed / 4, speed);
         while (Vector2.Distance(objs[index].transform.position, moveToPos) > 0.2f)
         {
-            objs[index].transform.position = Vector3.Lerp(objs[index].transform.position, moveToPos, Time.deltaTime * tempSpeed);
+            objs[index].transform.position = Vector3.Lerp(objs[index].transform.position, moveToPos, Time.deltaTime * followSpeed);
             yield return null;
         }
 

@@ -27,7 +27,7 @@ public class GrabMoveRB : MonoBehaviour
     public bool isSFXLoop;
     public bool isRandomSFX;
     public bool isSFXPlayedOnRelease;
-    private int playingSFXFile;
+    private int playingSFXIndex;
 
     public bool isSFXDelayedLoop;
     public float sfxDelay;
@@ -87,19 +87,19 @@ public class GrabMoveRB : MonoBehaviour
                 // dir points from the pointer to the object, so movement uses -dir to head toward
                 // the pointer.
                 dir = (transform.position - mousePos).normalized;
-                if (isLoaded == true && sfxFile != null && isSFXDelayedLoop == true && sfxFile.Length > 1 && BraviRix.instance.IsSoundPlaying(sfxFile[playingSFXFile], sfxLocation) == false && 
+                if (isLoaded == true && sfxFile != null && isSFXDelayedLoop == true && sfxFile.Length > 1 && BraviRix.instance.IsSoundPlaying(sfxFile[playingSFXIndex], sfxLocation) == false && 
                     currentDelayTime < Time.time)
                 {
                     if (isRandomSFX==true)
                     {
                         // Int Range excludes the max, so here the last sfxFile entry is never
                         // chosen, unlike OnDown.
-                        playingSFXFile = Random.Range(0, sfxFile.Length - 1);
+                        playingSFXIndex = Random.Range(0, sfxFile.Length - 1);
                     }
-                    Debug.Log("sfx index: " + playingSFXFile);
+                    Debug.Log("sfx index: " + playingSFXIndex);
                     // Next delayed sound waits a random time between half and all of sfxDelay.
                     float ranDelay = Random.Range(sfxDelay / 2, sfxDelay);
-                    BraviRix.instance.PlaySoundOverride(sfxFile[playingSFXFile], sfxLocation);
+                    BraviRix.instance.PlaySoundOverride(sfxFile[playingSFXIndex], sfxLocation);
                     currentDelayTime = Time.time + ranDelay;
                 }
             }
@@ -146,15 +146,15 @@ public class GrabMoveRB : MonoBehaviour
             if (isRandomSFX == true)
             {
                 // Here the full range is used, so any entry can play.
-                playingSFXFile = Random.Range(0, sfxFile.Length);
+                playingSFXIndex = Random.Range(0, sfxFile.Length);
             }
             if (isSFXLoop == true)
             {
-                BraviRix.instance.PlaySoundLooping(sfxFile[playingSFXFile], sfxLocation);
+                BraviRix.instance.PlaySoundLooping(sfxFile[playingSFXIndex], sfxLocation);
             }
             else
             {
-                BraviRix.instance.PlaySound(sfxFile[playingSFXFile], sfxLocation);
+                BraviRix.instance.PlaySound(sfxFile[playingSFXIndex], sfxLocation);
             }
         }
         // A new press cancels a pending release slowdown so isGrabbed stays true.
@@ -181,21 +181,21 @@ public class GrabMoveRB : MonoBehaviour
             {
                 if (isRandomSFX == true)
                 {
-                    playingSFXFile = Random.Range(0, sfxFile.Length - 1);
+                    playingSFXIndex = Random.Range(0, sfxFile.Length - 1);
                 }
                 if (isSFXLoop == true)
                 {
-                    BraviRix.instance.PlaySoundLooping(sfxFile[playingSFXFile], sfxLocation);
+                    BraviRix.instance.PlaySoundLooping(sfxFile[playingSFXIndex], sfxLocation);
                 }
                 else
                 {
-                    BraviRix.instance.PlaySound(sfxFile[playingSFXFile], sfxLocation);
+                    BraviRix.instance.PlaySound(sfxFile[playingSFXIndex], sfxLocation);
                 }
             }
         }
         else if (sfxFile != null && sfxFile.Length > 0 && isSFXLoop == true && isSFXPlayedOnRelease == false)
         {
-            BraviRix.instance.StopSoundLooping(sfxFile[playingSFXFile], sfxLocation);
+            BraviRix.instance.StopSoundLooping(sfxFile[playingSFXIndex], sfxLocation);
         }
     }
 

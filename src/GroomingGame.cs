@@ -155,16 +155,16 @@ public class GroomingGame : MonoBehaviour {
 	}
 
 	public void LockTools() {
-		GrabItem[] list = GameObject.FindObjectsOfType<GrabItem>();
-		foreach (GrabItem gi in list) {
-			gi.isLockedDown = true;
+		GrabItem[] grabItems = GameObject.FindObjectsOfType<GrabItem>();
+		foreach (GrabItem grabItem in grabItems) {
+			grabItem.isLockedDown = true;
 		}
 	}
 
 	public void UnlockTools() {
-		GrabItem[] list = GameObject.FindObjectsOfType<GrabItem>();
-		foreach (GrabItem gi in list) {
-			gi.isLockedDown = false;
+		GrabItem[] grabItems = GameObject.FindObjectsOfType<GrabItem>();
+		foreach (GrabItem grabItem in grabItems) {
+			grabItem.isLockedDown = false;
 		}
 	}
 
@@ -301,7 +301,7 @@ public class GroomingGame : MonoBehaviour {
 		GameObject splashParent = new GameObject();
 		splashParent.name = "Splashes";	
 		for (int i=0; i<splashCount;i++) {
-			FateAnimator splash = (FateAnimator)Instantiate(instance.splashPrefab);
+			FateAnimator splash = Instantiate(instance.splashPrefab);
 			splashes.Add(splash);
 			splash.transform.SetParent(splashParent.transform);
 		}

@@ -109,8 +109,7 @@ public class GroomingTool : MonoBehaviour
                     // Tilt toward the pet is capped to 45..135 degrees, then shifted by -90 so the
                     // sprite leans at most 45 degrees either way.
                     float cap = 45;
-                    Vector3 tPos = transform.position;
-                    if (tPos.y > GroomingGame.daldedor.transform.position.y + 100)
+                    if (transform.position.y > GroomingGame.daldedor.transform.position.y + 100)
                     {
                         setAngle = ZB_Utilities.AngleFromPoints(transform.position, GroomingGame.daldedor.transform.position);
                     }
