@@ -60,8 +60,8 @@ public class GuideFingerFeeding : MonoBehaviour
             // before the fade-out.
             if (repeatCount < 1)
             {
-                Vector3 movePos2 = new Vector3(fromPosTran.position.x + offsetEnd.x, fromPosTran.position.y + offsetEnd.y, transform.position.z + offsetEnd.z);
-                seqMove.Append(transform.DOMove(movePos2, timeToMove / 2));
+                Vector3 returnPos = new Vector3(fromPosTran.position.x + offsetEnd.x, fromPosTran.position.y + offsetEnd.y, transform.position.z + offsetEnd.z);
+                seqMove.Append(transform.DOMove(returnPos, timeToMove / 2));
             }
             seqMove.Play();
             repeatCount++;

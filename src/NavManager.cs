@@ -242,8 +242,7 @@ public class NavManager : MonoBehaviour
 			BraviRix.instance.PlayVO(introHostVOLines[lineIndex], voSet);
 			
 			// Wait for VO
-			CustomYieldInstruction voYield = BraviRix.instance.WaitForBraviRixVOComplete();
-			yield return voYield;
+			yield return BraviRix.instance.WaitForBraviRixVOComplete();
 			
 			// Play pose sequence if it exists
 			if(lineIndex < numLines - 1)
@@ -257,8 +256,7 @@ public class NavManager : MonoBehaviour
 				{
 					introHost.PlaySequence(transitionName);
 					// Wait for animation
-					CustomYieldInstruction fateYield = introHost.animator.WaitForFateAnimationComplete();
-					yield return fateYield;
+					yield return introHost.animator.WaitForFateAnimationComplete();
 				}
 				
 				// Start pose for next line

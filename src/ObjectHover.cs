@@ -49,14 +49,12 @@ public class ObjectHover : MonoBehaviour
     float RandomPosX()
     {
         // With both ranges at zero, the object stays still even though the loop keeps running.
-        float randomposY = Random.Range(xRange.x, xRange.y);
-        return randomposY;   
+        return Random.Range(xRange.x, xRange.y);
     }
 
     float RandomPosY()
     {
-        float randomposY = Random.Range(yRange.x, yRange.y);
-        return randomposY;
+        return Random.Range(yRange.x, yRange.y);
     }
 
     public void Reset()

@@ -79,10 +79,10 @@ public class ParentGate : MonoBehaviour
 		clickedItem.transform.DOScale(Vector3.one * 1f, 0.25f).SetEase(Ease.OutElastic, 5f);
 	}
 
-	void HandleNumberButton(tk2dUIItem obj)
+	void HandleNumberButton(tk2dUIItem clickedItem)
 	{
 		BraviRix.instance.PlaySound("ui_info_button");
-		string number = obj.transform.name;
+		string number = clickedItem.transform.name;
 
 		// only keep the last digits
 		enteredCode += number;

@@ -479,8 +479,7 @@ public class PlaygroundToy_Slide : PlaygroundToy {
 				fateAnimator.Play("Slide");
 
 				// Picks 1 or 2; the integer upper bound is exclusive.
-				var number = UnityEngine.Random.Range(1, 3);
-				BraviRix.instance.PlaySound("play_slide_" + number, BraviRixSFX.Game_Playground);
+				BraviRix.instance.PlaySound("play_slide_" + UnityEngine.Random.Range(1, 3), BraviRixSFX.Game_Playground);
 
 				break;
 		}

@@ -61,7 +61,7 @@ public class PlaygroundTray : MonoBehaviour
         for(int i = 0; i < count; i++)
         {
             DaldedorID id = allDaldedor[i].id;
-            GameObject thumb = (GameObject)Instantiate(prefabThumb);
+            GameObject thumb = Instantiate(prefabThumb);
             thumb.name = id.ToString();
             thumb.transform.parent = scrollArea.contentContainer.transform;
             thumb.transform.localScale = Vector3.one;
@@ -94,12 +94,12 @@ public class PlaygroundTray : MonoBehaviour
         foreach(KeyValuePair<DaldedorID, GameObject> pair in thumbs)
         {
             DaldedorData data = DaldedorData.DataForDaldedor(pair.Key);
-            GameObject obj = pair.Value;
+            GameObject thumb = pair.Value;
             if(!placedItems.ContainsKey(pair.Key))
-                obj.SetActive(data.unlocked);
+                thumb.SetActive(data.unlocked);
             if(!data.unlocked)
                 continue;
-            tk2dUIItem item = obj.GetComponent<tk2dUIItem>();
+            tk2dUIItem item = thumb.GetComponent<tk2dUIItem>();
             // Parenting to the scroll background lets a press on a thumb also start a scroll until
             // the drag is recognised as a grab.
             item.ManuallySetParent(scrollArea.backgroundUIItem);
@@ -141,8 +141,8 @@ public class PlaygroundTray : MonoBehaviour
         EventController.Instance.OnRoundProgressAnimationComplete += HandleProgress;
         foreach(KeyValuePair<DaldedorID, GameObject> pair in thumbs)
         {
-            GameObject obj = pair.Value;
-            tk2dUIItem item = obj.GetComponent<tk2dUIItem>();
+            GameObject thumb = pair.Value;
+            tk2dUIItem item = thumb.GetComponent<tk2dUIItem>();
             item.OnDownUIItem += HandleTrayButtonDown;
             item.OnReleaseUIItem += HandleTrayButtonRelease;
         }
@@ -154,8 +154,8 @@ public class PlaygroundTray : MonoBehaviour
         EventController.Instance.OnRoundProgressAnimationComplete -= HandleProgress;
         foreach(KeyValuePair<DaldedorID, GameObject> pair in thumbs)
         {
-            GameObject obj = pair.Value;
-            tk2dUIItem item = obj.GetComponent<tk2dUIItem>();
+            GameObject thumb = pair.Value;
+            tk2dUIItem item = thumb.GetComponent<tk2dUIItem>();
             item.OnDownUIItem -= HandleTrayButtonDown;
             item.OnReleaseUIItem -= HandleTrayButtonRelease;
         }
@@ -171,7 +171,6 @@ public class PlaygroundTray : MonoBehaviour
 
     private void Update()
     {
-        int count = items.Count;
         // While the intro plays, the mouse release is ignored so the scripted drag driven by
         // dragTransform keeps going.
         if(!introPlaying && Input.GetMouseButtonUp(0))
@@ -264,8 +263,7 @@ public class PlaygroundTray : MonoBehaviour
                     items.Insert(newIndex, grabbedItem);
                 if(index != newIndex)
                 {
-                    int rand = UnityEngine.Random.Range(1, 3);
-                    BraviRix.instance.PlaySound("slide-" + rand, BraviRixSFX.Game_Playground);
+                    BraviRix.instance.PlaySound("slide-" + UnityEngine.Random.Range(1, 3), BraviRixSFX.Game_Playground);
                 }
             }
         }
@@ -309,7 +307,6 @@ public class PlaygroundTray : MonoBehaviour
         // Start at int.MaxValue on x so the first valid candidate always wins the distance
         // comparison.
         Vector2 closestDistance = Vector2.right * int.MaxValue;
-        Bounds trayBounds = scrollArea.backgroundUIItem.GetComponent<BoxCollider2D>().bounds;
         bool inTray = PointIsInTray(grabbedItem.transform.position);
         int count = items.Count;
         for(int i = 0; i < count; i++)
@@ -319,8 +316,8 @@ public class PlaygroundTray : MonoBehaviour
                 continue;
             Vector3 itemPosition = Vector3.right * (i * thumbSpacing + (thumbWidth * 0.5f));
             Vector2 d = scrollArea.contentContainer.transform.InverseTransformPoint(grabbedItem.transform.position) - itemPosition;
-            bool none = d.sqrMagnitude <= Mathf.Pow(threshold / 2, 2);
-            if(inTray || none)
+            bool nearSlot = d.sqrMagnitude <= Mathf.Pow(threshold / 2, 2);
+            if(inTray || nearSlot)
             {
                 if(i == 0 || d.sqrMagnitude < closestDistance.sqrMagnitude)
                 {
@@ -419,10 +416,10 @@ public class PlaygroundTray : MonoBehaviour
             DaldedorData data = DaldedorData.DataForDaldedor(daldedor);
             PlaygroundDaldedorSpot closest = FindClosestPlaygroundSpot(data, grabbedItem.transform.position);
             bool enoughSpace = placedItems.Count < progressIcons.Length;
-            bool noDaldedorDupes = enoughSpace || placedItems.ContainsKey(daldedor);
+            bool canPlace = enoughSpace || placedItems.ContainsKey(daldedor);
             // A new character needs a free icon; one already placed may be moved even when all
             // icons are used.
-            if(noDaldedorDupes && closest != null)
+            if(canPlace && closest != null)
             {
                 AddDaldedorToSpot(data, closest);
             }
@@ -524,7 +521,7 @@ public class PlaygroundTray : MonoBehaviour
         {
             maxPlacedItems = placedItems.Count;
             // E.g. 3 placed of 5 icons reports 0.6; only reaching every icon gives exactly 1.
-            float percentage = (float)maxPlacedItems / (float)progressIcons.Length;
+            float percentage = (float)maxPlacedItems / progressIcons.Length;
             EventController.Instance.RoundProgress(percentage, point);
         }
         AdjustIcons();

@@ -178,8 +178,8 @@ public class RegistrySpot : MonoBehaviour {
         // Inside 450 the scale eases with a cosine back to 1 at the centre, which smooths the
         // linear shrink near the middle.
         if (position.x < 450) {
-            var x = scale;
-            scale = Mathf.Cos(position.x / 450 * Mathf.PI / 2) * (1 - x) + x;
+            var linearScale = scale;
+            scale = Mathf.Cos(position.x / 450 * Mathf.PI / 2) * (1 - linearScale) + linearScale;
         }
 
         if (rawOffset < 0)

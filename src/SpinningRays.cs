@@ -40,7 +40,7 @@ public class SpinningRays : MonoBehaviour
 
         for (int i = 0; i < numRays; i++)
         {
-            var ray = Object.Instantiate(prefabRay) as GameObject;
+            var ray = Object.Instantiate(prefabRay);
             ray.transform.parent = transform;
             ray.transform.localScale = Vector3.up * Random.Range(rayLength.x, rayLength.y) + Vector3.right * Random.Range(rayWidth.x, rayWidth.y);
             ray.transform.localPosition = Vector3.zero;

@@ -101,18 +101,18 @@ public class StarsGame : MonoBehaviour
         constellationList =
             new List<ConstellationID>();
 
-        var names = System.Enum.GetValues(
+        var constellationCount = System.Enum.GetValues(
             typeof(ConstellationID)).Length;
 
-        for (int i = 0; i < names; i++)
+        for (int i = 0; i < constellationCount; i++)
         {
             // Assumes ConstellationID values run 0..n-1 and that each name also exists in
             // DaldedorID, or Enum.Parse throws.
             string name = ((ConstellationID)i).ToString();
-            DaldedorID p = (DaldedorID)System.Enum.Parse(
+            DaldedorID daldedorId = (DaldedorID)System.Enum.Parse(
                 typeof(DaldedorID), name);
             DaldedorData data =
-                DaldedorData.DataForDaldedor(p);
+                DaldedorData.DataForDaldedor(daldedorId);
 
             if (data.AllowedOnThisPlatform())
                 constellationList.Add((ConstellationID)i);

@@ -30,11 +30,11 @@ public class StoryFateAnimationScrub : InputSplineController
 		{
 			// Progress is index over point count, so it never reaches 1; with 10 points and index
 			// 9 it is 0.9, scaled by scrubOffset.
-			float num = (float)this.currentIndex / (float)this.pathCreator.points.Length;
-			this.fateObj[i].currentSequenceTime = this.fateObj[i].currentSequence.duration * (num * this.scrubOffset);
+			float pathProgress = (float)this.currentIndex / this.pathCreator.points.Length;
+			this.fateObj[i].currentSequenceTime = this.fateObj[i].currentSequence.duration * (pathProgress * this.scrubOffset);
 			if (this.isScaleDown)
 			{
-				base.transform.localScale = Vector3.one * (1f - num * this.scaleDownObj);
+				base.transform.localScale = Vector3.one * (1f - pathProgress * this.scaleDownObj);
 			}
 			if (this.isBtnPressed)
 			{
@@ -78,9 +78,9 @@ public class StoryFateAnimationScrub : InputSplineController
 				// Finishes the path in the last travel direction once the drag is released.
 				this.PlayPath(false, this.movingForward, false);
 			}
-			float num2 = (float)this.currentIndex / (float)this.pathCreator.points.Length;
+			float pathProgress = (float)this.currentIndex / this.pathCreator.points.Length;
 			// The sound re-arms only when released within the first fifth of the path.
-			if (num2 < 0.2f)
+			if (pathProgress < 0.2f)
 			{
 				this.isSFXPlayed = false;
 			}

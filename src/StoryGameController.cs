@@ -202,10 +202,10 @@ public class StoryGameController : MonoBehaviour
 			// On a backward turn, the newly loaded page is moved onto the Invisible layer and the
 			// page camera is limited to that layer. The render in WaitForLeftPageLoading then
 			// captures only the incoming page for the turning mesh.
-			Transform[] componentsInChildren = GameObject.Find("PGRoot" + currentPageNum).GetComponentsInChildren<Transform>();
-			foreach (Transform transform in componentsInChildren)
+			Transform[] pageTransforms = GameObject.Find("PGRoot" + currentPageNum).GetComponentsInChildren<Transform>();
+			foreach (Transform child in pageTransforms)
 			{
-				transform.gameObject.layer = LayerMask.NameToLayer("Invisible");
+				child.gameObject.layer = LayerMask.NameToLayer("Invisible");
 			}
 			pageCam.ScreenCamera.cullingMask = invisibleMask;
 			// The capture waits until the left-side text has been laid out, so the page image
@@ -499,10 +499,10 @@ public class StoryGameController : MonoBehaviour
 		{
 			// The backward turn is finished, so the new page returns to the StoryBook layer and
 			// camera mask and its text is laid out on the right side.
-			Transform[] componentsInChildren = GameObject.Find("PGRoot" + currentPageNum).GetComponentsInChildren<Transform>();
-			foreach (Transform transform in componentsInChildren)
+			Transform[] pageTransforms = GameObject.Find("PGRoot" + currentPageNum).GetComponentsInChildren<Transform>();
+			foreach (Transform child in pageTransforms)
 			{
-				transform.gameObject.layer = LayerMask.NameToLayer("StoryBook");
+				child.gameObject.layer = LayerMask.NameToLayer("StoryBook");
 			}
 			pageCam.ScreenCamera.cullingMask = storyMask;
 			CheckButtonsEnabling();
@@ -552,23 +552,22 @@ public class StoryGameController : MonoBehaviour
 
 	private void SetPageHighlightTime()
 	{
-		int num = CountPageTextSyllables();
-		float vOTime = GetVOTime();
+		int syllableCount = CountPageTextSyllables();
+		float voTime = GetVOTime();
 		// Spreads the narration across the page's syllables, keeping a quarter of the clip spare.
 		// For example, a 12 s clip over 40 syllables gives 12 / 40 * 0.75 = 0.225 s per syllable.
-		float highlightSpeed = vOTime / (float)num * 0.75f;
+		float highlightSpeed = voTime / syllableCount * 0.75f;
 		syllableCounter.highlightSpeed = highlightSpeed;
 	}
 
 	private int CountPageTextSyllables()
 	{
-		int num = 0;
+		int syllableCount = 0;
 		for (int i = 0; i < storyTextObj.Count; i++)
 		{
-			int num2 = syllableCounter.CountSyllables(storyTextObj[i].GetComponentInChildren<Text>().text);
-			num += num2;
+			syllableCount += syllableCounter.CountSyllables(storyTextObj[i].GetComponentInChildren<Text>().text);
 		}
-		return num;
+		return syllableCount;
 	}
 
 	private IEnumerator HighlightText()
@@ -587,16 +586,16 @@ public class StoryGameController : MonoBehaviour
 		if (currentScene.IsValid())
 		{
 			GameObject[] rootGameObjects = currentScene.GetRootGameObjects();
-			foreach (GameObject obj in rootGameObjects)
+			foreach (GameObject rootObject in rootGameObjects)
 			{
-				UnityEngine.Object.DestroyImmediate(obj);
+				UnityEngine.Object.DestroyImmediate(rootObject);
 			}
 		}
 	}
 
 	private void RenderCameraTexture()
 	{
-		RenderTexture active = RenderTexture.active;
+		RenderTexture previousActive = RenderTexture.active;
 		pageCam.ScreenCamera.targetTexture = new RenderTexture(2048, 2048, 24);
 		RenderTexture.active = pageCam.ScreenCamera.targetTexture;
 		pageCam.ScreenCamera.Render();
@@ -607,7 +606,7 @@ public class StoryGameController : MonoBehaviour
 		pageTexture.Apply();
 		pageFront.mainTexture = pageTexture;
 		pageCam.ScreenCamera.targetTexture = null;
-		RenderTexture.active = active;
+		RenderTexture.active = previousActive;
 		UnityEngine.Object.Destroy(targetTexture);
 	}
 
@@ -723,8 +722,8 @@ public class StoryGameController : MonoBehaviour
 	{
 		// Turns book and page into a flat index with ten entries per book. Book 1 page 1 gives 0,
 		// and book 2 page 3 gives 22.
-		int num = bookID * 10 + currentPageNum - 11;
-		BraviRix.instance.LoadSFXClips(StoryBookSFXList.sfxList[num].ToArray(), (BraviRixSFX)Enum.Parse(typeof(BraviRixSFX), "Game_Stories__Book" + bookID));
+		int sfxIndex = bookID * 10 + currentPageNum - 11;
+		BraviRix.instance.LoadSFXClips(StoryBookSFXList.sfxList[sfxIndex].ToArray(), (BraviRixSFX)Enum.Parse(typeof(BraviRixSFX), "Game_Stories__Book" + bookID));
 	}
 
 	private void UnLoadPageSFX()
@@ -747,10 +746,10 @@ public class StoryGameController : MonoBehaviour
 		}
 		ClearStoryText(isLeft);
 		// Page data is 0-based while currentPageNum is 1-based.
-		string[] array = StoryLoaderData.pages[currentPageNum - 1].Split(' ');
-		for (int i = 0; i < array.Length; i++)
+		string[] words = StoryLoaderData.pages[currentPageNum - 1].Split(' ');
+		for (int i = 0; i < words.Length; i++)
 		{
-			storyText.Add(array[i]);
+			storyText.Add(words[i]);
 		}
 	}
 
@@ -758,18 +757,18 @@ public class StoryGameController : MonoBehaviour
 	{
 		CanvasScaler canvasScaler;
 		canvasScaler = ((!isLeft) ? openBook.transform.Find("StoryTextBG/Canvas").GetComponent<CanvasScaler>() : openBook.transform.Find("StoryTextBGLEFT/Canvas").GetComponent<CanvasScaler>());
-		float num = 1f;
+		float textScale = 1f;
 		// Screen width in inches. Screens under 10 inches scale the text reference resolution
 		// down. For example, 1536 px at 264 dpi is about 5.82 in, which gives 5.82 / 7 * 1.1 ≈
 		// 0.91.
-		float num2 = (float)Screen.width / Screen.dpi;
-		if (num2 < 7f)
+		float screenInches = Screen.width / Screen.dpi;
+		if (screenInches < 7f)
 		{
-			num = num2 / 7f * 1.1f;
+			textScale = screenInches / 7f * 1.1f;
 		}
-		else if (num2 < 10f)
+		else if (screenInches < 10f)
 		{
-			num = num2 / 10f * 1.1f;
+			textScale = screenInches / 10f * 1.1f;
 		}
 		// Each scaler's own reference resolution is kept from its first page, so the scale is not
 		// applied again on every page.
@@ -777,34 +776,34 @@ public class StoryGameController : MonoBehaviour
 		{
 			referenceResolutions[canvasScaler] = canvasScaler.referenceResolution;
 		}
-		canvasScaler.referenceResolution = new Vector2(referenceResolutions[canvasScaler].x * num, referenceResolutions[canvasScaler].y * num);
-		float anchoredPosition = textBox.GetComponent<RectTransform>().anchoredPosition.x;
+		canvasScaler.referenceResolution = new Vector2(referenceResolutions[canvasScaler].x * textScale, referenceResolutions[canvasScaler].y * textScale);
+		float textPosX = textBox.GetComponent<RectTransform>().anchoredPosition.x;
 		for (int i = 0; i < storyText.Count; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Game_Stories/TextUI_Prefab")) as GameObject;
-			gameObject.name = storyText[i];
+			GameObject wordObj = UnityEngine.Object.Instantiate(Resources.Load("Game_Stories/TextUI_Prefab")) as GameObject;
+			wordObj.name = storyText[i];
 			if (isLeft)
 			{
-				gameObject.transform.SetParent(textBoxLeft.transform);
-				gameObject.layer = LayerMask.NameToLayer("Invisible");
+				wordObj.transform.SetParent(textBoxLeft.transform);
+				wordObj.layer = LayerMask.NameToLayer("Invisible");
 			}
 			else
 			{
-				gameObject.transform.SetParent(textBox.transform);
+				wordObj.transform.SetParent(textBox.transform);
 			}
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.GetComponentInChildren<Text>().text = storyText[i];
+			wordObj.transform.localScale = Vector3.one;
+			wordObj.transform.localPosition = Vector3.zero;
+			wordObj.GetComponentInChildren<Text>().text = storyText[i];
 			if (isLeft)
 			{
-				storyTextObjLeft.Add(gameObject);
+				storyTextObjLeft.Add(wordObj);
 			}
 			else
 			{
-				storyTextObj.Add(gameObject);
+				storyTextObj.Add(wordObj);
 			}
 		}
-		StartCoroutine(CheckPosition(anchoredPosition, isLeft));
+		StartCoroutine(CheckPosition(textPosX, isLeft));
 	}
 
 	private IEnumerator CheckPosition(float textPos, bool isLeft)
