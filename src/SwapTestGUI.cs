@@ -10,8 +10,7 @@ public class SwapTestGUI : MonoBehaviour {
   void OnGUI () {
     // This scales by width against 1024, unlike FateExampleGUI, which scales by height.
     float scale = Screen.width / 1024f;
-    Matrix4x4 m4x4 = Matrix4x4.Scale(new Vector3(scale, scale, scale));
-    GUI.matrix = m4x4;
+    GUI.matrix = Matrix4x4.Scale(new Vector3(scale, scale, scale));
     GUILayout.Space(300f);
     if (GUILayout.Button("DEFAULT")) {
       // Expects a child named "0-Face" with a FateSprite; if it is absent, Find returns null and

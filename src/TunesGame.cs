@@ -203,7 +203,7 @@ public class TunesGame : MonoBehaviour
         daldedorGroup = groupList[UnityEngine.Random.Range(0, groupList.Count)];
         groupList.Remove(daldedorGroup);
 
-        daldedorGroup = Instantiate(daldedorGroup) as GameObject;
+        daldedorGroup = Instantiate(daldedorGroup);
     }
 
     public static void SetupDaldedor()
@@ -375,7 +375,7 @@ public class TunesGame : MonoBehaviour
         songList.Remove(song);
 
         string originalName = song.name;
-        song = Instantiate(song) as TunesSong;
+        song = Instantiate(song);
         song.name = originalName;
         song.Load();
     }

@@ -328,25 +328,25 @@ public class TunesSong : MonoBehaviour
     /// </summary>
     public void FallIn()
     {
-        bool tmp_first = false;
-        float tmp_delay = 0;
+        bool firstDropped = false;
+        float delay = 0;
         foreach(TunesNote note in TunesGame.notesList)
         {
             if (note.isRest == false)
             {
                 // The first visible note drops at once. The next one starts the 0.1 step.
-                if (tmp_first == false)
+                if (firstDropped == false)
                 {
                     note.FallIn(0);
-                    tmp_first = true;
-                    tmp_delay = 0.1f;
+                    firstDropped = true;
+                    delay = 0.1f;
                 }
                 else
                 {
-                    note.FallIn(tmp_delay);
+                    note.FallIn(delay);
                     // The nth visible note, counting from 0, gets a delay of n * 0.1. With 20
                     // notes, the last one starts at 1.9.
-                    tmp_delay = tmp_delay + 0.1f;
+                    delay = delay + 0.1f;
                 }
             }
         }

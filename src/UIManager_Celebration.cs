@@ -136,9 +136,7 @@ public class UIManager_Celebration : UIManager {
     protected override void HandleSkipButton() {
         base.HandleSkipButton();
 
-        LoadableScene scene = LoadableScene.Room_Hub;
-
-        LoaderManager.Instance.LoadScene(scene, true, 0.0f);
+        LoaderManager.Instance.LoadScene(LoadableScene.Room_Hub, true, 0.0f);
     }
 }
 #endregion

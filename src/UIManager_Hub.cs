@@ -192,8 +192,7 @@ public class UIManager_Hub : UIManager_Room {
 		HighlightRoomButton(registryButton);
 		BraviRix.instance.StopVO();
 		
-		LoadableScene scene = LoadableScene.Registry;
-		LoaderManager.Instance.LoadScene(scene);
+		LoaderManager.Instance.LoadScene(LoadableScene.Registry);
 	}
 	
 	// -------------------------------------------------- //
@@ -204,8 +203,8 @@ public class UIManager_Hub : UIManager_Room {
 		// The key is per object name, so each hub object with a different name tracks its own
 		// flag; 0 or a missing key means not yet seen.
 		string key = name + "-SeenSecondaryIntro";
-		int realIntroShown = PlayerPrefs.GetInt(key, 0);
-		return realIntroShown <= 0;
+		int secondaryIntroSeen = PlayerPrefs.GetInt(key, 0);
+		return secondaryIntroSeen <= 0;
 	}
 	
 	protected override void ShowSecondaryIntro() {

@@ -163,10 +163,10 @@ public class UIManager_Playground : UIManager_Game {
 		}
 
 		if (isContentStarted) {
-			Vector3 position = waterfall.position - transform.position;
+			Vector3 waterfallOffset = waterfall.position - transform.position;
 			// Volume is full when the waterfall is centred and falls linearly to 0 at 3000 units
 			// to either side.
-			float volume = 1 - Mathf.Abs(position.x) / 3000;
+			float volume = 1 - Mathf.Abs(waterfallOffset.x) / 3000;
 			BraviRix.instance.SetSoundLoopingVolume("waterfall_playground_loop", BraviRixSFX.Game_Playground, volume);
 		}
 	}
@@ -221,8 +221,7 @@ public class UIManager_Playground : UIManager_Game {
 			yield return new WaitForSeconds(8);	
 			if (!BraviRix.instance.IsAnyVOPlaying())
 			{
-				string voName = "playground_08";
-				BraviRix.instance.PlayVO(voName, BraviRixVO.Game_Playground, 1, 0, false);
+				BraviRix.instance.PlayVO("playground_08", BraviRixVO.Game_Playground, 1, 0, false);
 				yield return BraviRix.instance.WaitForBraviRixVOComplete();
 			}
 		}

@@ -59,22 +59,22 @@ public class UIManager_Title : UIManager
 
 		Transform daldedorRoot = this.transform.Find("Daldedor");
 		daldedorItems = new List<tk2dUIItem>();
-		foreach (Transform activeTransform in daldedorRoot)
+		foreach (Transform daldedorHolder in daldedorRoot)
 		{
 			// Child names under "Daldedor" must match DaldedorID members exactly, or Enum.Parse
 			// throws.
-			DaldedorID daldedor = (DaldedorID)Enum.Parse(typeof(DaldedorID), activeTransform.name);
-			DaldedorData daldedorData = DaldedorData.DataForDaldedor(daldedor);
-			DaldedorRig rig = DaldedorLoader.Instance.LoadDaldedorRigIntoParent(daldedorData, activeTransform, LoadableScene.Title);
+			DaldedorID daldedorID = (DaldedorID)Enum.Parse(typeof(DaldedorID), daldedorHolder.name);
+			DaldedorData daldedorData = DaldedorData.DataForDaldedor(daldedorID);
+			DaldedorRig rig = DaldedorLoader.Instance.LoadDaldedorRigIntoParent(daldedorData, daldedorHolder, LoadableScene.Title);
 			rig.Idle(true);
 
-			CircleCollider2D collider = activeTransform.gameObject.AddComponent<CircleCollider2D>();
+			CircleCollider2D collider = daldedorHolder.gameObject.AddComponent<CircleCollider2D>();
 			// Radius is half the size times title scale; offsetting it up by one radius puts the
 			// circle's bottom at the rig's pivot.
 			collider.radius = (int)daldedorData.size * daldedorData.titleScale * 0.5f;
 			collider.offset = Vector2.up * collider.radius;
 
-			tk2dUIItem uiItem = activeTransform.gameObject.AddComponent<tk2dUIItem>();
+			tk2dUIItem uiItem = daldedorHolder.gameObject.AddComponent<tk2dUIItem>();
 			uiItem.OnClickUIItem += HandleDaldedor;
 			daldedorItems.Add(uiItem);
 		}
@@ -161,8 +161,7 @@ public class UIManager_Title : UIManager
 	protected override void StartContent()
 	{
 		base.StartContent();
-		IEnumerator routine = BraviRix.instance.DownloadAssetBundle();
-		StartCoroutine(routine);
+		StartCoroutine(BraviRix.instance.DownloadAssetBundle());
 	}
 
 	void StartVORoutine()

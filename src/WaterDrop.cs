@@ -32,8 +32,7 @@ public class WaterDrop : MonoBehaviour
 		// Wet spots stay in place while they shrink, so bounds checks and rotation are skipped.
 		if (state == DropState.wetSpot) return;
 		
-		Vector3 pos = transform.position;
-		if (pos.y < -worldSize.y/2) {
+		if (transform.position.y < -worldSize.y/2) {
 			gameObject.SetActive(false);
 		}
 		if (transform.position.x > worldSize.x/2) {
@@ -68,7 +67,7 @@ public class WaterDrop : MonoBehaviour
 
 
 		for (int count = 0; count < dropCount; count++) {
-			WaterDrop newDrop = Instantiate(dropPrefab) as WaterDrop;
+			WaterDrop newDrop = Instantiate(dropPrefab);
 			newDrop.transform.SetParent(dropsBin.transform);
 			newDrop.gameObject.SetActive(false);
 			dropList.Add(newDrop);	
@@ -100,32 +99,32 @@ public class WaterDrop : MonoBehaviour
 
 	public void Spray() {
 		Reset();
-		Vector3 np = transform.position;
+		Vector3 position = transform.position;
 		float magnitude = 120;
 		// The angle is random between -110 and -35 degrees; the drop starts 120 units out along
 		// that direction.
 		float rndAngle = Random.Range(-35-75, -35);
 		float rad = rndAngle * Mathf.Deg2Rad;
-		Vector3 newPosition = new Vector3(Mathf.Sin (rad), Mathf.Cos(rad), 0) * magnitude;
-		np += newPosition;
+		Vector3 offset = new Vector3(Mathf.Sin (rad), Mathf.Cos(rad), 0) * magnitude;
+		position += offset;
 		transform.rotation = Quaternion.Euler(0,0,360-rndAngle-90);
-		transform.position = np;
-		body.AddForce(newPosition * 400, ForceMode2D.Force);
+		transform.position = position;
+		body.AddForce(offset * 400, ForceMode2D.Force);
 		sprite.SetSprite("ShowerWater");
-		prevPosition = np;
+		prevPosition = position;
 		state = DropState.sprayerDrop;
 	}
 
 	public void Blow() {
 		Reset();
 		state = DropState.air;
-		Vector3 np = transform.position;
-		transform.position = np;
+		Vector3 position = transform.position;
+		transform.position = position;
 		// No gravity, so air moves in a straight line to the right.
 		body.AddForce(Vector3.right * 400 * 300, ForceMode2D.Force);
 		body.gravityScale = 0;
 		sprite.SetSprite("AirJet");
-		prevPosition = np;
+		prevPosition = position;
 	}
 
 	public void Drop() {
@@ -137,21 +136,21 @@ public class WaterDrop : MonoBehaviour
 
 	public void SmallDrop() {
 		Reset();
-		Vector3 np = transform.position;
+		Vector3 position = transform.position;
 		float magnitude = 1;
 		// Knocked-off drops fall at an angle from 45 up to (not including) 135 degrees, at half
 		// size.
 		float rndAngle = Random.Range(45, 45*3);
 		float rad = rndAngle * Mathf.Deg2Rad;
-		Vector3 newPosition = new Vector3(Mathf.Sin (rad), Mathf.Cos(rad), 0) * magnitude;
-		np += newPosition;
+		Vector3 offset = new Vector3(Mathf.Sin (rad), Mathf.Cos(rad), 0) * magnitude;
+		position += offset;
 		transform.rotation = Quaternion.Euler(0,0,360-rndAngle-90);
-		transform.position = np;
-		body.AddForce(newPosition * 400 * 100, ForceMode2D.Force);
+		transform.position = position;
+		body.AddForce(offset * 400 * 100, ForceMode2D.Force);
 		transform.localScale = Vector3.one*0.5f;
 		state = DropState.smallDrop;		
 		sprite.SetSprite("ShowerWater");
-		prevPosition = np;
+		prevPosition = position;
 	}
 
 	void OnTriggerEnter2D(Collider2D collider) {

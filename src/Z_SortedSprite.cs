@@ -30,15 +30,15 @@ public class SpriteSorter : MonoBehaviour
 		
 		// Moves sorted sprites to the end of the sibling list, after any children that are not
 		// SortedSprites.
-		int deleteIndex				= transform.childCount - spriteArray.Length;
+		int siblingIndex			= transform.childCount - spriteArray.Length;
 		float positionValue			= startZ;
 		
 		foreach (SortedSprite sprite in spriteArray)
 		{	sprite.transform.SetZLocal(positionValue);
 			positionValue			+= spacing;
 			if (reorderHierarchy) {
-				sprite.transform.SetSiblingIndex(deleteIndex);
-				deleteIndex++;
+				sprite.transform.SetSiblingIndex(siblingIndex);
+				siblingIndex++;
 			}
 		}	
 	}
