@@ -44,8 +44,7 @@ namespace UnityEngine
 				if (!c.started && c.enabledLive)
 				{
 					c.started = true;
-					object result = Send(c, "Start");
-					if (result is IEnumerator routine)
+					if (Send(c, "Start") is IEnumerator routine)
 						StartCoroutine((MonoBehaviour)c, routine);
 				}
 			ForEachLive("Update");
@@ -304,15 +303,15 @@ namespace UnityEngine
 					}
 					continue;
 				}
-				object y = top.Current;
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction))
+				object yielded = top.Current;
+				if (yielded is IEnumerator nested && !(yielded is CustomYieldInstruction))
 				{
 					c.stack.Push(nested);
 					continue;
 				}
-				c.waitingOn = y;
+				c.waitingOn = yielded;
 				c.waitStartFrame = Time.frameCount;
-				if (y is WaitForSeconds wait)
+				if (yielded is WaitForSeconds wait)
 					c.waitLeft = wait.seconds;
 				return;
 			}

@@ -176,7 +176,7 @@ namespace UnityEngine
 			for (Transform t = transformValue; t != null; t = t.parentValue)
 			{
 				T c = t.gameObject.GetComponent<T>();
-				if (c != null && (object)c is Object o && o)
+				if (c != null && c is Object o && o)
 					return c;
 			}
 			return default(T);

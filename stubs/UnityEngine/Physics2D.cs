@@ -195,8 +195,8 @@ namespace UnityEngine
 				return CircleBox(circle, b.bounds);
 			if (b is CircleCollider2D circle2)
 				return CircleBox(circle2, a.bounds);
-			Bounds x = a.bounds, y = b.bounds;
-			return x.min.x <= y.max.x && y.min.x <= x.max.x && x.min.y <= y.max.y && y.min.y <= x.max.y;
+			Bounds boxA = a.bounds, boxB = b.bounds;
+			return boxA.min.x <= boxB.max.x && boxB.min.x <= boxA.max.x && boxA.min.y <= boxB.max.y && boxB.min.y <= boxA.max.y;
 		}
 
 		static bool CircleBox(CircleCollider2D circle, Bounds box)

@@ -5,7 +5,7 @@ using Xunit;
 
 public class FateToolsTests : EngineTest
 {
-	static T Ui<T>(string name) where T : Component
+	static T Make<T>(string name) where T : Component
 	{
 		return new GameObject(name).AddComponent<T>();
 	}
@@ -25,8 +25,8 @@ public class FateToolsTests : EngineTest
 		GameObject tools = null;
 		string log = Logged(() =>
 		{
-			Ui<BraviRix>("BraviRix");
-			Ui<Camera>("Cam").tag = "MainCamera";
+			Make<BraviRix>("BraviRix");
+			Make<Camera>("Cam").tag = "MainCamera";
 			TestRigs.RegisterDaldedor(DaldedorID.Eevee);
 			TestRigs.RegisterDaldedor(DaldedorID.Pikachu);
 			swap = TestRigs.Animator("Swap", new[] { "Face" }, new[] { "Default" });
@@ -36,13 +36,13 @@ public class FateToolsTests : EngineTest
 			tools.AddComponent<SwapTestGUI>();
 			tools.AddComponent<DaldedorGUI>();
 			review = tools.AddComponent<RigsReview>();
-			review.prefabRigButton = Ui<Button>("RigButton");
-			Ui<Text>("Label").transform.SetParent(review.prefabRigButton.transform);
+			review.prefabRigButton = Make<Button>("RigButton");
+			Make<Text>("Label").transform.SetParent(review.prefabRigButton.transform);
 			review.content = new GameObject("Content").transform;
-			review.backgroundColorButton = Ui<Button>("Background");
+			review.backgroundColorButton = Make<Button>("Background");
 			review.backgroundColors = new[] { Color.white, Color.black };
-			review.header = Ui<Text>("Header");
-			review.footer = Ui<Text>("Footer");
+			review.header = Make<Text>("Header");
+			review.footer = Make<Text>("Footer");
 			tools.SetActive(true);
 			Frames(2.5f);
 			Press("Pikachu");

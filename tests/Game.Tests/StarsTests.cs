@@ -59,7 +59,7 @@ public class StarsTests : EngineTest
 		GameObject game = new GameObject("Game");
 		game.SetActive(false);
 		StarsGame stars = game.AddComponent<StarsGame>();
-		stars.constellationPrefab = EngineHostPrefab("Constellation");
+		stars.constellationPrefab = RegisteredConstellation("Constellation");
 		stars.treesHolder = GameScenes.Obj("Trees", null);
 		GameScenes.Obj("Tree", stars.treesHolder);
 		stars.dotsLayout = new[] { layout };
@@ -81,7 +81,7 @@ public class StarsTests : EngineTest
 		dots = constellation.GetComponentsInChildren<ConnectDot>();
 	}
 
-	static Constellation EngineHostPrefab(string name)
+	static Constellation RegisteredConstellation(string name)
 	{
 		return Resources.Load<GameObject>("Tests/" + name).GetComponent<Constellation>();
 	}

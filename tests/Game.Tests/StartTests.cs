@@ -10,7 +10,7 @@ public class StartTests : EngineTest
 		LoaderManager loader = new GameObject("Loader").AddComponent<LoaderManager>();
 		Object.DontDestroyOnLoad(loader);
 		LoadableScene? changed = null;
-		System.Action<LoadableScene> handler = s => changed = loader.currentScene == s ? s : (LoadableScene?)null;
+		System.Action<LoadableScene> handler = s => changed = loader.currentScene == s ? s : null;
 		EventController.Instance.OnSceneChanged += handler;
 		loader.LoadScene(LoadableScene.Room_Tower, true, 0.5f);
 		Frames(0.3f);
